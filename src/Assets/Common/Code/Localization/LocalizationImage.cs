@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Belmera.Common.Localization
+{
+    public class LocalizationImageName: PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belmera.Common.Localization
+{
+    public class LocalizationKey: PropertyAttribute
+    {
+
+    }
+}

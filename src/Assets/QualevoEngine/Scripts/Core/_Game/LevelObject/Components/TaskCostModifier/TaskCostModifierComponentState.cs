@@ -1,0 +1,9 @@
+using System;
+
+namespace Belmera.Game.LevelObject.Components.TaskCostModifier
+{
+    [Serializable]
+    public class TaskCostModifierComponentState : BaseComponentState<TaskCostModifierComponentStateType>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Belmera.Game.LevelObject.Components.Tween
+{
+    [CreateAssetMenu(menuName = "Belmera/Trigger/Tween trigger", fileName = "TweenTrigger")]
+    public class TweenComponentTrigger : TriggerWithLevelObject<TweenComponentEvent, TweenComponentEventType, TweenComponent>
+    {
+        protected override LevelObject GetEventLevelObject(TweenComponentEvent triggerEvent)
+        {
+            return triggerEvent.Target.LevelObject;
+        }
+    }
+}

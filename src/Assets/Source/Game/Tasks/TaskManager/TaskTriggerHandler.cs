@@ -1,0 +1,23 @@
+using Belmera.Common.Triggers;
+using Belmera.Game.LevelObject;
+
+
+namespace Belmera.Game.TaskManagement
+{
+    public class TaskTriggerHandler : TriggerWithLevelObjectHandler<TaskInQueueEvent, TaskManagerEventType, TaskInQueue>
+    {
+        public TaskTriggerHandler(int neededCount, TaskManagerEventType eventType, Trigger<TaskInQueueEvent, TaskManagerEventType, TaskInQueue> trigger) : base(neededCount, eventType, trigger)
+        {
+        }
+
+        public TaskTriggerHandler(int neededCount, TaskManagerEventType eventType, Trigger<TaskInQueueEvent, TaskManagerEventType, TaskInQueue> trigger, LevelObject.LevelObject targetLevelObject) : base(neededCount, eventType, trigger, targetLevelObject)
+        {
+            TargetLevelObject = targetLevelObject;
+        }
+
+        public bool ContainsTask(Task task)
+        {
+            return ((TaskTrigger) Trigger).ContainsTask(task);
+        }
+    }
+}

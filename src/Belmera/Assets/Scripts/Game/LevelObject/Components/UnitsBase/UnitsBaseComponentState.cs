@@ -1,0 +1,4 @@
+namespace Belmera.Game.LevelObject.Components.UnitsBase {
+    [System.Serializable]
+    public class UnitsBaseComponentState : BaseComponentState<UnitsBaseStateType> { }
+}

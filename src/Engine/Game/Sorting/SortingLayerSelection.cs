@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Belmera.Game.Sorting
+{
+    public class SortingLayerSelection : PropertyAttribute
+    {
+    }
+}

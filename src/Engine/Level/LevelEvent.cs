@@ -1,0 +1,12 @@
+using Belmera.Common.Events;
+
+namespace Belmera.Game.Level
+{
+	public class LevelEvent : BaseEvent<LevelEventType, Level>
+	{
+		public LevelEvent(LevelEventType eventSubtype)
+		{
+			base.EventSubtype = eventSubtype;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using Belmera.Common.Triggers;
+using UnityEngine;
+
+namespace Belmera.Game.Level
+{
+	[CreateAssetMenu(menuName = "Belmera/Trigger/Level trigger")]
+	public class LevelTrigger : Trigger<LevelEvent, LevelEventType, global::Belmera.Game.Level.Level>
+	{
+		public override bool EventFitsConditions(LevelEvent triggerEvent, TriggerHandler<LevelEvent, LevelEventType, global::Belmera.Game.Level.Level> triggerHandler)
+		{
+			return true;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belmera.Common.AnimationBehaviours
+{
+    public class AnimatorParameterSelector : PropertyAttribute
+    {
+
+    }
+}

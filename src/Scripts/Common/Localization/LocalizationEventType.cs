@@ -1,0 +1,8 @@
+namespace Belmera.Common.Localization
+{
+    public enum LocalizationEventType
+    {
+        StringsLoaded,
+        ImageLoaded
+    }
+}

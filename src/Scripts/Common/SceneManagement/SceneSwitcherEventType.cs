@@ -1,0 +1,7 @@
+namespace Belmera.Common.SceneManagement
+{
+    public enum SceneSwitcherEventType
+    {
+        SceneSwitchingStarted, SceneSwitchingProgress, SceneSwitchingComplete
+    }
+}

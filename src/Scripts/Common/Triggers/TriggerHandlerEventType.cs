@@ -1,0 +1,7 @@
+namespace Belmera.Common.Triggers
+{
+    public enum TriggerHandlerEventType
+    {
+        TriggerHandlerComplete, TriggerHandlerUpdate
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using Belmera.Game.LevelObject.Components.Common.Areas;
+using Belmera.Game.TaskManagement;
+using UnityEngine;
+
+namespace Belmera.Game.LevelObject.Components.TaskCostModifierArea
+{
+    [Serializable]
+    public class TaskCostModifierAreaComponentState : AbstractAreaComponentState
+    {
+        [SerializeField] private List<TaskCost> _additionalCosts;
+        
+        public List<TaskCost> AdditionalCosts => _additionalCosts;
+    }
+}

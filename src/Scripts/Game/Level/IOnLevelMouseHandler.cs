@@ -1,0 +1,7 @@
+namespace Belmera.Game.Level
+{
+    public interface IOnLevelMouseHandler
+    {
+        int GetMouseHandlerPriority();
+    }
+}

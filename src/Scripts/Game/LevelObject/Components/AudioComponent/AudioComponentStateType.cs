@@ -1,0 +1,7 @@
+namespace Belmera.Game.LevelObject.Components.AudioComponent
+{
+    public enum AudioComponentStateType
+    {
+        Base
+    }
+}

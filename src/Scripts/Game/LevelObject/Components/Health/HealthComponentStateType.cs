@@ -1,0 +1,8 @@
+namespace Belmera.Game.LevelObject.Components.Health
+{
+    public enum HealthComponentStateType
+    {
+        BaseHealth,
+        DamagedByClick
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belmera.Game.LevelObject.Components.LevelResourceLimitModifier
+{
+    public enum LevelResourceLimitModifierComponentStateType
+    {
+        Permanent, OnlyWhenActive
+    }
+}

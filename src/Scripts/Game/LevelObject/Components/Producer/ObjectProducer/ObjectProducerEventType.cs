@@ -1,0 +1,7 @@
+namespace Belmera.Game.LevelObject.Components.Producer.ObjectProducer
+{
+    public enum ObjectProducerEventType
+    {
+        StartProduce, Produced, UpdateProgress
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belmera.Game.LevelObject.Components.StatedGameObjects
+{
+    public enum StatedGameObjectsComponentStateType
+    {
+        Idle
+    }
+}

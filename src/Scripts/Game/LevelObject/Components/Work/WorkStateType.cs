@@ -1,0 +1,7 @@
+namespace Belmera.Game.LevelObject.Components.Work
+{
+    public enum WorkStateType
+    {
+        WorkStartsWithOneWorker, WorkStartsWithoutWorkers,WorkStartsWithAllWorkers,WorkStartsWithSpecificWorkersCount
+    }
+}

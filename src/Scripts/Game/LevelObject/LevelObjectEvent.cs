@@ -1,0 +1,15 @@
+using Belmera.Common.Events;
+
+// ReSharper disable CheckNamespace
+
+namespace Belmera.Game.LevelObject
+{
+    public class LevelObjectEvent : BaseEvent<LevelObjectEventType, LevelObject>
+    {
+        public LevelObjectEvent(LevelObjectEventType eventSubtype, LevelObject target)
+        {
+            EventSubtype = eventSubtype;
+            Target = target;
+        }
+    }
+}

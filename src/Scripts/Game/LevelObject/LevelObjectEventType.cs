@@ -1,0 +1,10 @@
+namespace Belmera.Game.LevelObject
+{
+    public enum LevelObjectEventType
+    {
+        Enabled,
+        Disabled,
+        StateChanged,
+        AnimationEnd            
+    }
+}

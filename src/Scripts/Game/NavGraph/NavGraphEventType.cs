@@ -1,0 +1,7 @@
+namespace Belmera.Game.NavGraph
+{
+    public enum NavGraphEventType
+    {
+        BlockersUpdated
+    }
+}

@@ -1,0 +1,8 @@
+namespace Belmera.Game.Resources
+{
+    public enum ResourceValueEventType
+    {
+        ResourceValueChanged,
+        ResourceLimitChanged
+    }
+}
