@@ -98,7 +98,7 @@ namespace Belmera.Game.Level
 				AudioListener.pause = value;
 				_paused = value;
 				Time.timeScale = (_paused ? 0f : 1f);
-				SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelEvent(_paused ? LevelEventType.Pause : LevelEventType.Unpause));
+				SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelEvent(_paused ? LevelEventType.LevelPaused : LevelEventType.LevelUnpaused));
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace Belmera.Game.Level
 
 		private void OnLevelObjectEvent(LevelObjectEvent levelObjectEvent)
 		{
-			if (levelObjectEvent.EventSubtype == LevelObjectEventType.Started && !_levelObjects.Contains(levelObjectEvent.Target))
+			if (levelObjectEvent.EventSubtype == LevelObjectEventType.Enabled && !_levelObjects.Contains(levelObjectEvent.Target))
 			{
 				_levelObjects.Add(levelObjectEvent.Target);
 			}

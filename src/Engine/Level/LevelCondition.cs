@@ -67,7 +67,7 @@ namespace Belmera.Game.Level
 			if (_triggerHandler == triggerHandlerEvent.Target)
 			{
 				SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelConditionEvent(LevelConditionEventType.Update, this));
-				if (triggerHandlerEvent.EventSubtype == TriggerHandlerEventType.StateChange)
+				if (triggerHandlerEvent.EventSubtype == TriggerHandlerEventType.TriggerHandlerComplete)
 				{
 					CheckComplete();
 				}

@@ -27,7 +27,7 @@ namespace Belmera.Game.Level
 			{
 				return false;
 			}
-			return (triggerEvent == null || triggerEvent.EventSubtype == LevelObjectEventType.Disabled || triggerEvent.EventSubtype == LevelObjectEventType.Started) && _levelObjectCount.IsValidValue(SceneSingleton<global::Belmera.Game.Level.Level>.Instance.GetLevelObjectsCountByTags(_tagCollection));
+			return (triggerEvent == null || triggerEvent.EventSubtype == LevelObjectEventType.Disabled || triggerEvent.EventSubtype == LevelObjectEventType.Enabled) && _levelObjectCount.IsValidValue(SceneSingleton<global::Belmera.Game.Level.Level>.Instance.GetLevelObjectsCountByTags(_tagCollection));
 		}
 	}
 }

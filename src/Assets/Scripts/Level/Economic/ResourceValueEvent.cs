@@ -60,7 +60,7 @@ namespace Belmera.Game.Resources
         {
             ResourceValueTrigger resourceValueTrigger = Trigger as ResourceValueTrigger;
 
-            if (triggerEvent.EventSubtype == ResourceValueEventType.Update &&
+            if (triggerEvent.EventSubtype == ResourceValueEventType.ResourceValueChanged &&
                 triggerEvent.Target.Resource == resourceValueTrigger.Resource)
             {
                 if (triggerEvent.Target.Count == resourceValueTrigger.ResourceCount)

@@ -82,8 +82,9 @@ namespace Belmera.Common.Events
             
             while (_eventsStack.Count > 0)
             {
-                var eventData = _eventsStack.Dequeue();
+                var eventData = _eventsStack.Peek();
                 _delegates[eventData.GetType()](eventData);
+                _eventsStack.Dequeue();
             }
         }
     }

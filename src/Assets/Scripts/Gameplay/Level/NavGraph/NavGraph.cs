@@ -415,7 +415,7 @@ namespace Belmera.Game.NavGraph
         ///     Path length, float.MaxValue if there is no path.
         ///     Path points are pushed to pathStack, last point is the end point.
         /// </returns>
-        public float GetPath(IReadOnlyDictionary<int, float[]> startEdges, IReadOnlyDictionary<int, float[]> endEdges, Stack<Vector2> pathStack, bool ignoreObstacles = false)
+        public float GetPath(IReadOnlyDictionary<int, float[]> startEdges, IReadOnlyDictionary<int, float[]> endEdges, Stack<Vector2> pathStack = null, bool ignoreObstacles = false)
         {
             pathStack?.Clear();
 

@@ -107,7 +107,7 @@ namespace Belmera.Game.NavGraph
                     return _instance;
                 }
 
-                _instance = Resources.Load<NavGraphSettings>("NavGraphSettings");
+                _instance = UnityEngine.Resources.Load<NavGraphSettings>("NavGraphSettings");
                 return _instance;
             }
         }

@@ -427,7 +427,7 @@ namespace Belmera.Game.LevelObject.Components.Work
         {
             switch (baseEvent.EventSubtype)
             {
-                case TaskManagerEventType.TaskAdded:
+                case TaskManagerEventType.TaskQueued:
                 {
                     if (baseEvent.Target.Target != LevelObject)
                     {

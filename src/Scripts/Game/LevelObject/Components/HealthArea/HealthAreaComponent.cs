@@ -46,7 +46,7 @@ namespace Belmera.Game.LevelObject.Components.HealthArea
                     affectedObject.Modify(CurrentState.HealthModifier);
                 }
 
-                SceneSingleton<Common.Events.EventManager>.Instance.DispatchEvent(
+                SceneSingleton<Belmera.Common.Events.EventManager>.Instance.DispatchEvent(
                     new HealthAreaComponentEvent(HealthAreaComponentEventType.Modified, this)
                 );
             }

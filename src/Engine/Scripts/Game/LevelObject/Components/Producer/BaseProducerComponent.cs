@@ -51,7 +51,7 @@ namespace Belmera.Game.LevelObject.Components.Producer
         
         private void OnLevelEvent(Level.LevelEvent levelEvent)
         {
-            if(levelEvent.EventSubtype != Level.LevelEventType.Start)
+            if(levelEvent.EventSubtype != Level.LevelEventType.LevelStarted)
                 return;
             
             StartProducing();

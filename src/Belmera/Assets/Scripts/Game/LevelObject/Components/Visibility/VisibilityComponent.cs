@@ -51,7 +51,7 @@ namespace Belmera.Game.LevelObject.Components.Visibility {
             }
 
             bool resultVisibility;
-            if (CurrentState.StateType == VisibilityComponentStateType.Active) {
+            if (CurrentState.StateType == VisibilityComponentStateType.HiddenIfFullyInInvisibleAreas) {
                 resultVisibility = _visibilityAreas.Count == 0
                                    || _visibilityAreas.Any(area => area.VisibilityAreaEffect == VisibilityAreaEffect.Show);
             } else {
@@ -65,8 +65,8 @@ namespace Belmera.Game.LevelObject.Components.Visibility {
             _visible = resultVisibility;
             SceneSingleton<EventManager>.Instance.DispatchEvent(
                 new VisibilityComponentEvent(_visible
-                    ? VisibilityComponentEventType.BecameVisible
-                    : VisibilityComponentEventType.BecameUnvisible, this));
+                    ? VisibilityComponentEventType.Visible
+                    : VisibilityComponentEventType.Hidden, this));
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Belmera.Game.LevelObject.Components.Worker {
         private IReadOnlyDictionary<int, float[]> _taskWaypoint;
         private RunnerComponent _runnerComponent;
 
-        public Resource WorkerResource => CurrentState.Resource;
+        public WorkerResource WorkerResource => CurrentState.Resource as WorkerResource;
         public IReadOnlyDictionary<int, float[]> TaskWaypoint => _taskWaypoint;
         public TaskInQueue CurrentTask { get; private set; }
         public float ResultSpeedBonus => _resultSpeedBonus;

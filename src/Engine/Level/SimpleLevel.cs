@@ -1,0 +1,6 @@
+namespace Belmera.Game.Level
+{
+	public class SimpleLevel : Level
+	{
+	}
+}

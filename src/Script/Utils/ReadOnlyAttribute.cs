@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Belmera.Utils
+{
+    public class ReadOnlyAttribute : PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Belmera.Utils.Tags
+{
+    public class CoreTag : PropertyAttribute
+    {
+    }
+}
