@@ -153,6 +153,40 @@ namespace Belmera.Tests
         protected static SimpleLevelConfig Config(params LimitedResourceValue[] resources) =>
             Asset<SimpleLevelConfig>(("_onLevelResources", resources.ToList()), ("_resourcesAreLimited", true));
 
+        /// <summary>A nav graph over the vertices; each edge links two vertices and is related to the edges sharing one.</summary>
+        protected static Game.NavGraph.NavGraph NewNavGraph(Vector2[] vertices, params (int From, int To)[] edges)
+        {
+            Type edgeType = typeof(Game.NavGraph.NavGraph).GetNestedType("Edge", System.Reflection.BindingFlags.NonPublic);
+            Array edgeArray = Array.CreateInstance(edgeType, edges.Length);
+            for (int i = 0; i < edges.Length; i++)
+            {
+                var (from, to) = edges[i];
+                int[] related = Enumerable.Range(0, edges.Length)
+                    .Where(j => j != i && new[] { edges[j].From, edges[j].To }.Intersect(new[] { from, to }).Any()).ToArray();
+                edgeArray.SetValue(Fill(Activator.CreateInstance(edgeType, true), ("_vertex1", from), ("_vertex2", to),
+                    ("_length", Vector2.Distance(vertices[from], vertices[to])), ("_relatedEdges", related)), i);
+            }
+
+            var go = new GameObject("NavGraph");
+            go.SetActive(false);
+            var navGraph = go.AddComponent<Game.NavGraph.NavGraph>().Set("_vertices", vertices).Set("_edges", edgeArray);
+            go.SetActive(true);
+            return navGraph;
+        }
+
+        /// <summary>A nav graph point (inactive when it has a parent, which activates it).</summary>
+        protected static Game.NavGraph.NavGraphPoint NewPoint(string name, Vector2 position, float radius = 0.5f, string tag = "Untagged",
+            bool obstacle = false, Transform parent = null)
+        {
+            var go = new GameObject(name) { tag = tag };
+            go.SetActive(false);
+            go.transform.position = position;
+            go.transform.SetParent(parent, true);
+            var point = go.AddComponent<Game.NavGraph.NavGraphPoint>().Set("_radius", radius).Set("_obstacle", obstacle);
+            go.SetActive(true);
+            return point;
+        }
+
         protected static TTrigger Trigger<TTrigger>(object eventType, int neededCount = 1, params (string Field, object Value)[] fields) where TTrigger : BaseTrigger =>
             Fill(Asset<TTrigger>(("_eventType", eventType), ("_neededCount", neededCount)), fields);
     }

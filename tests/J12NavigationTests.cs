@@ -1,0 +1,36 @@
+using Belmera.Game.NavGraph;
+using UnityEngine;
+using Xunit;
+
+namespace Belmera.Tests
+{
+    public class J12NavigationTests : SceneTest
+    {
+        [Fact]
+        public void J12_shortest_path_an_obstacle_cutting_it_and_an_agent_moving_along_at_its_speed()
+        {
+            NavGraph graph = NewNavGraph(new[] { new Vector2(0, 0), new Vector2(10, 0), new Vector2(20, 0), new Vector2(10, 10) },
+                (0, 1), (1, 2), (0, 3), (3, 2));
+            NavGraphPoint target = NewPoint("Target", new Vector2(19, 0));
+            var agentObject = new GameObject("Agent");
+            agentObject.transform.position = new Vector3(1, 0.4f);
+            NavGraphAgent agent = agentObject.AddComponent<NavGraphAgent>();
+            agent.Speed = 5f;
+            agent.SpeedBonus = 1f;
+
+            Assert.Equal(new Vector3(1, 0).ToString(), agentObject.transform.position.ToString());
+            Assert.Equal(17.5f, graph.GetPath(agent, target.AffectedEdges), 2);
+
+            NavGraphPoint obstacle = NewPoint("Rock", new Vector2(15, 0), 0.5f, obstacle: true);
+            Assert.Equal(1f + 2 * Mathf.Sqrt(200f) + 0.5f, graph.GetPath(agent, target.AffectedEdges), 2);
+
+            obstacle.gameObject.SetActive(false);
+            agent.Destination = target.AffectedEdges;
+            Frames(10, 0.2f);
+            Assert.Equal(new Vector3(11, 0).ToString(), agentObject.transform.position.ToString());
+            Frames(10, 0.2f);
+            Assert.Equal(new Vector3(18.5f, 0).ToString(), agentObject.transform.position.ToString());
+            Assert.Null(agent.NextPoint);
+        }
+    }
+}
