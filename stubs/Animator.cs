@@ -46,6 +46,8 @@ namespace UnityEngine
         public void AddState(string name, float length, bool loop, params StateMachineBehaviour[] behaviours) =>
             _states.Add((new AnimatorStateInfo { Name = name, length = length, loop = loop }, behaviours));
 
+        internal void CopyStates(Animator original) => _states.AddRange(original._states);
+
         public static int StringToHash(string name) =>
             (int)Encoding.UTF8.GetBytes(name ?? "").Aggregate(2166136261u, (hash, b) => (hash ^ b) * 16777619u);
 
