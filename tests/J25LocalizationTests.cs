@@ -15,6 +15,7 @@ namespace Belmera.Tests
         {
             Console.SetOut(_console);
             Application.systemLanguage = SystemLanguage.English;
+            Application.platform = RuntimePlatform.LinuxPlayer;
             Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
             Dispose();
         }
@@ -50,6 +51,7 @@ namespace Belmera.Tests
             File.WriteAllBytes(Path.Combine(root, "German", "flag.png"), png);
             Application.streamingAssetsPath = Path.Combine(Folder, "StreamingAssets");
             PlayerPrefs.SetString("Languege", "German");
+            Application.platform = RuntimePlatform.OSXEditor; // the editor platform whose image paths get file://
             var log = new StringWriter();
             Console.SetOut(log);
 
@@ -60,6 +62,9 @@ namespace Belmera.Tests
             Assert.Contains("Duplicates found: Hello; ", log.ToString());
             Sprite flag = manager.GetImage("flag.png");
             Assert.Equal((4, 2), (flag.texture.width, flag.texture.height));
+            Assert.Equal(("Hello", "Tschuess", "flag.png"), (LocalizationManager.GetKeysList("ell").Single(), LocalizationManager.GetStringInEditor("Bye"),
+                LocalizationManager.GetImagesList("fla").Single()));
+            Assert.Same(flag, LocalizationManager.GetImageInEditor("flag.png"));
 
             manager.StartCoroutine(LocalizationManager.LoadLocale(SystemLanguage.Russian));
             Frames(4);

@@ -307,7 +307,7 @@ namespace Belmera.Common.Localization
                     localeDir + "/top logo.png"
                 };
             }
-            if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.LinuxPlayer)
+            if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.OSXEditor)
             {
                 for (int i = 0; i < paths.Length; i++)
                 {
