@@ -205,7 +205,7 @@ namespace Belmera.Game.Level
 		public void ModifyResourceLimit(Resource resource, int limitModifier)
 		{
 			LimitedResourceValue levelResource = GetLevelResource(resource);
-			levelResource.ResourceLimit = Mathf.Clamp(levelResource.ResourceLimit + limitModifier, 0, int.MaxValue);
+			levelResource.ResourceLimit = (int)Math.Clamp((long)levelResource.ResourceLimit + limitModifier, 0, int.MaxValue);
 			SceneSingleton<EventManager>.Instance?.DispatchEvent(new ResourceValueEvent(ResourceValueEventType.ResourceLimitChanged, levelResource));
 			if (levelResource.Count > (float)levelResource.ResourceLimit)
 			{

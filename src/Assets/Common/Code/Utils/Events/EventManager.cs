@@ -73,6 +73,10 @@ namespace Belmera.Common.Events
             {
                 _eventsStack.Enqueue(baseEvent);
             }
+            else
+            {
+                return;
+            }
             
             if (_eventsStack.Count > 1)
             {
