@@ -73,10 +73,6 @@ namespace Belmera.Common.Events
             {
                 _eventsStack.Enqueue(baseEvent);
             }
-            else
-            {
-                return;
-            }
             
             if (_eventsStack.Count != 1 || _eventsStack.Peek() != baseEvent)
             {
