@@ -1,3 +1,5 @@
+using Belmera.Game.LevelObject;
+using Belmera.Game.LevelObject.Components.Runner;
 using Belmera.Game.NavGraph;
 using UnityEngine;
 using Xunit;
@@ -31,6 +33,29 @@ namespace Belmera.Tests
             Frames(10, 0.2f);
             Assert.Equal(new Vector3(18.5f, 0).ToString(), agentObject.transform.position.ToString());
             Assert.Null(agent.NextPoint);
+        }
+
+        [Fact]
+        public void NavGraphAgentTrigger_waits_while_obstacles_block_both_routes_and_completes_once_one_is_removed()
+        {
+            NewNavGraph(new[] { new Vector2(0, 0), new Vector2(10, 0), new Vector2(20, 0), new Vector2(10, 10) }, (0, 1), (1, 2), (0, 3), (3, 2));
+            NewPoint("Exit", new Vector2(19, 0), tag: "Exit");
+            NewPoint("Rock", new Vector2(15, 0), obstacle: true);
+            NavGraphPoint slide = NewPoint("Slide", new Vector2(15, 5), obstacle: true);
+            var trapped = NewLevelObject("Trapped", "Stuck", new[]
+            {
+                State("Stuck", null, Transition(Trigger<NavGraphAgentTrigger>(NavGraphEventType.BlockersUpdated, 1,
+                    ("_targetType", TriggerWithLevelObjectType.TriggerOwner), ("_targetPointTag", "Exit")), "Free")),
+                State("Free")
+            });
+            trapped.transform.position = new Vector3(1, 0);
+            trapped.gameObject.AddComponent<NavGraphAgent>();
+            trapped.gameObject.SetActive(true);
+
+            Frames(3);
+            Assert.Equal("Stuck", trapped.CurrentStateName);
+            slide.gameObject.SetActive(false);
+            Assert.Equal("Free", trapped.CurrentStateName);
         }
     }
 }

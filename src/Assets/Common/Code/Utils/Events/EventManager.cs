@@ -74,7 +74,7 @@ namespace Belmera.Common.Events
                 _eventsStack.Enqueue(baseEvent);
             }
             
-            if (_eventsStack.Count > 1)
+            if (_eventsStack.Count != 1 || _eventsStack.Peek() != baseEvent)
             {
                 return;
             }

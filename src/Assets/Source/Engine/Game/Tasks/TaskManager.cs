@@ -96,7 +96,7 @@ namespace Belmera.Game.TaskManagement
             foreach (var taskWorker in taskInQueue.Workers)
             {
                 taskWorker.CancelTask();
-                taskInQueue.Initiator.GetComponent<WorkComponent>().DisoccupeWorkpoint(taskWorker.GetInstanceID());
+                taskInQueue.Target.GetComponent<WorkComponent>().DisoccupeWorkpoint(taskWorker.GetInstanceID());
             }
 
             WorkComponent workComponent = taskInQueue.Target?.GetComponent<WorkComponent>();
@@ -116,9 +116,9 @@ namespace Belmera.Game.TaskManagement
             foreach (var taskInQueueWorker in taskInQueue.Workers)
             {
                 taskInQueueWorker.CompleteTask();
-                if (taskInQueue.Initiator.GetComponent<WorkComponent>())
+                if (taskInQueue.Target.GetComponent<WorkComponent>())
                 {
-                    taskInQueue.Initiator.GetComponent<WorkComponent>().DisoccupeWorkpoint(taskInQueueWorker.GetInstanceID());
+                    taskInQueue.Target.GetComponent<WorkComponent>().DisoccupeWorkpoint(taskInQueueWorker.GetInstanceID());
                 }
                 else
                 {
