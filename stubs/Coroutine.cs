@@ -34,13 +34,12 @@ namespace UnityEngine
         internal object Waiting { get; set; }
         internal int ResumeFrame { get; set; }
         internal float ResumeTime { get; set; }
-        internal Coroutine Child { get; set; }
         internal bool Done { get; set; }
 
         internal void Stop()
         {
             Done = true;
-            Child?.Stop();
+            (Waiting as Coroutine)?.Stop();
         }
     }
 }
