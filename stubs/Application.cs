@@ -60,7 +60,7 @@ namespace UnityEngine
 
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
 
-        internal static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
+        public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }
 
     public static class PlayerPrefs

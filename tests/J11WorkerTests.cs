@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using Belmera.Game.Bonuses.LevelObjectBonuses.Speed;
+using Belmera.Common.Triggers;
 using Belmera.Game.Level;
 using Belmera.Game.LevelObject.Components.Work;
 using Belmera.Game.LevelObject.Components.Worker;
 using Belmera.Game.TaskManagement;
+using UnityEngine;
 using Xunit;
 using LO = Belmera.Game.LevelObject.LevelObject;
 
@@ -68,6 +71,25 @@ namespace Belmera.Tests
             Until(() => work.WorkStarted);
             Frames(5);
             Assert.InRange(work.WorkProgress, 0.35f, 0.55f);
+        }
+
+        [Fact]
+        public void A_filtered_trigger_judges_the_reported_task_when_the_work_target_leaves_its_work_state_while_the_work_runs()
+        {
+            World(0);
+            Task build = NewTask(null, (Peasant, 1));
+            WorkComponent work = NewSite(new[] { State("Site", new List<Task> { build }, Transition(Trigger<LevelTrigger>(LevelEventType.LevelPaused), "Ruin")), State("Ruin") },
+                Work(WorkStateType.WorkStartsWithOneWorker, 5), 24);
+            LO worker = NewWorker("Peasant", 2, Peasant);
+            Frames(2);
+            Tasks.AddTask(Site, build);
+            Until(() => work.WorkStarted);
+            var handler = (TriggerHandler<WorkerComponentEvent, WorkerComponentEventType, WorkerComponent>)worker.CurrentState.StateTransitions[0].TriggerHandler;
+            handler.Trigger.Set("_possibleTasks", new List<Task> { build });
+
+            Level.Paused = true;
+            Assert.Equal("Ruin", Site.CurrentStateName);
+            Assert.Equal("ToBase", worker.CurrentStateName);
         }
     }
 }

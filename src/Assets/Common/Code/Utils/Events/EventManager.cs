@@ -83,7 +83,14 @@ namespace Belmera.Common.Events
             while (_eventsStack.Count > 0)
             {
                 var eventData = _eventsStack.Peek();
-                _delegates[eventData.GetType()](eventData);
+                try
+                {
+                    _delegates[eventData.GetType()]?.Invoke(eventData);
+                }
+                catch (Exception exception)
+                {
+                    Debug.LogException(exception);
+                }
                 _eventsStack.Dequeue();
             }
         }

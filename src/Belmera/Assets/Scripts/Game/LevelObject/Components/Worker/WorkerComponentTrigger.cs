@@ -35,7 +35,7 @@ namespace Belmera.Game.LevelObject.Components.Worker {
                 return false;
             }
             
-            return (_possibleTasks.Count == 0 || _possibleTasks.Contains(triggerEvent.Target.CurrentTask.Task))
+            return (_possibleTasks.Count == 0 || _possibleTasks.Contains(triggerEvent.Task))
                    && base.EventFitsConditions(triggerEvent, triggerHandler);
         }
 
