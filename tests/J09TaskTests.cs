@@ -232,5 +232,29 @@ namespace Belmera.Tests
             Until(() => Site.CurrentStateName == "House");
             Assert.NotNull(work.GetNearestFreeWaypointWithDistance(basePoint).Item1);
         }
+
+        [Fact]
+        public void A_next_task_goes_to_the_workers_of_the_task_done_each_filling_one_cost_at_its_own_workpoint()
+        {
+            World(0);
+            Task second = NewTask(null, (Peasant, 2));
+            WorkComponentState siteWork = Work(WorkStateType.WorkStartsWithAllWorkers, 1);
+            WorkComponent work = NewSite(NewTask(second, (Peasant, 2)), siteWork, 24, 28);
+            work.Set("_componentStates", new List<WorkComponentState> { siteWork, Work(WorkStateType.WorkStartsWithAllWorkers, 1, "House") });
+            NewWorker("M1", 2, Peasant);
+            NewWorker("M2", 4, Peasant);
+            var basePoint = Base.GetComponentsInChildren<Game.NavGraph.NavGraphPoint>()[0].AffectedEdges;
+            var tasks = Record<TaskInQueueEvent>();
+            Frames(2);
+
+            Tasks.AddTask(Site, Site.CurrentState.Tasks[0]);
+            Until(() => tasks.Count(t => t.EventSubtype == TaskManagerEventType.TaskQueued) == 2);
+            TaskInQueue next = tasks.Last().Target;
+            Assert.Same(second, next.Task);
+            Assert.Equal(new[] { "M1", "M2" }, next.Workers.Select(w => w.name).OrderBy(n => n));
+            Assert.Empty(next.WorkerCosts);
+            Assert.Null(work.GetNearestFreeWaypointWithDistance(basePoint).Item1);
+            Until(() => tasks.Last().EventSubtype == TaskManagerEventType.TaskStarted);
+        }
     }
 }

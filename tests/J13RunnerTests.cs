@@ -64,5 +64,25 @@ namespace Belmera.Tests
             Assert.Equal(0, Level.GetResourceCount(Gold));
             Assert.False(runner.BackpackIsEmpty);
         }
+
+        [Fact]
+        public void A_runner_stopped_on_its_way_and_sent_again_to_the_same_waypoint_runs_on_and_empties_its_backpack_on_arrival()
+        {
+            World(0);
+            NewPoint("Camp", new Vector2(24, 0), 1, "Camp");
+            LO carrier = NewWorker("Carrier", 2, null, "ToBase", null, Run(RunnerStateType.Idle, "Other"),
+                Run(RunnerStateType.TaggedWaypoint, "ToBase", ("_targetWaypointTag", "Camp"), ("_clearBackpackOnArrival", true)));
+            carrier.GetComponent<RunnerComponent>().AddToBackpack(new[] { Value(Gold, 5) });
+            Frames(3);
+            carrier.CurrentStateName = "Other";
+            Frames(1);
+            carrier.CurrentStateName = "ToBase";
+            Frames(1);
+            Assert.Equal(0, Level.GetResourceCount(Gold));
+
+            Until(() => carrier.CurrentStateName == "Idle");
+            Assert.Equal(23f, carrier.transform.position.x, 2);
+            Assert.Equal(5, Level.GetResourceCount(Gold));
+        }
     }
 }

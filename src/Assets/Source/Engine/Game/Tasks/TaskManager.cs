@@ -84,10 +84,12 @@ namespace Belmera.Game.TaskManagement
                     if(workWaypointWithDistance?.Item1 == null) continue;
                     taskInQueue.Workers.Add(taskWorker);
                     taskWorker.StartTask(taskInQueue, workWaypointWithDistance.Item1);
+                    taskInQueue.Target.GetComponent<WorkComponent>().OccupeWorkpoint(workWaypointWithDistance, taskWorker);
                     usedTaskCost = taskCost;
+                    break;
                 }
+                taskInQueue.WorkerCosts.Remove(usedTaskCost);
             }
-            taskInQueue.WorkerCosts.Remove(usedTaskCost);
         }
 
         public void CancelTask(TaskInQueue taskInQueue)
