@@ -50,6 +50,9 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
+
+        /// <summary>Counts frames; what the host does after a frame (or a Clear) belongs to the next one.</summary>
+        public static int frameCount { get; internal set; }
     }
 
     public static class Debug

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Belmera.Game.Sorting;
+using Belmera.Utils.Singleton;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Xunit;
@@ -61,6 +62,29 @@ namespace Belmera.Tests
             Assert.Null(tree.GetComponent<SortingGroup>());
             Assert.Equal(new[] { "LevelObjects -250", "UI 7", "LevelObjects -252" },
                 new[] { a, ignored, b }.Select(r => $"{r.sortingLayerName} {r.sortingOrder}"));
+        }
+
+        [Fact]
+        public void A_scene_played_after_another_gets_a_sorter_created_on_first_use_as_the_first_did()
+        {
+            for (int scene = 0; scene < 2; scene++)
+            {
+                GameObject low = Inactive("Low", 0f), high = Inactive("High", 2f);
+                low.AddComponent<SortablePart>();
+                high.AddComponent<SortablePart>();
+                SpriteRenderer lowA = Child(low, "LevelObjects"), highA = Child(high, "LevelObjects");
+                low.SetActive(true);
+                high.SetActive(true);
+                Frames(1);
+                Assert.Equal(new[] { 1, 0 }, new[] { lowA, highA }.Select(r => r.sortingOrder));
+
+                foreach (GameObject root in new[] { low, high, SceneSingleton<Sorter>.Instance.gameObject })
+                {
+                    Object.Destroy(root);
+                }
+
+                Frames(1);
+            }
         }
     }
 }

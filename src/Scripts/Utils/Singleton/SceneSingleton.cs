@@ -6,16 +6,16 @@ namespace Belmera.Utils.Singleton
         where T : SceneSingleton<T>
     {
         private static T _instance;
-        private static bool _destroyed;
+        private static int _destroyedFrame = -1;
 
         /// <summary>
-        /// The instance in the scene, found or created on first use; null once it is destroyed.
+        /// The instance in the scene, found or created on first use; null in the frame it is destroyed in, while its scene is torn down.
         /// </summary>
         public static T Instance
         {
             get
             {
-                if (_instance == null && !_destroyed)
+                if (_instance == null && _destroyedFrame != Time.frameCount)
                 {
                     _instance = FindObjectOfType<T>();
                     if (_instance == null && !typeof(T).IsAbstract)
@@ -24,7 +24,7 @@ namespace Belmera.Utils.Singleton
                     }
                 }
 
-                return _destroyed || _instance == null ? null : _instance;
+                return _destroyedFrame == Time.frameCount || _instance == null ? null : _instance;
             }
         }
 
@@ -33,7 +33,7 @@ namespace Belmera.Utils.Singleton
         protected virtual void Awake()
         {
             _instance = (T)this;
-            _destroyed = false;
+            _destroyedFrame = -1;
             Init();
         }
 
@@ -41,7 +41,7 @@ namespace Belmera.Utils.Singleton
         {
             if (ReferenceEquals(_instance, this))
             {
-                _destroyed = true;
+                _destroyedFrame = Time.frameCount;
             }
         }
     }
