@@ -27,7 +27,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         C,
         S,
         T,

@@ -14,10 +14,6 @@ namespace UnityEngine
         internal bool ActiveSelfValue = true;
         internal bool IsAsset;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;

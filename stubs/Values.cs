@@ -66,8 +66,6 @@ namespace UnityEngine
         {
         }
 
-        public static Vector3 zero => new Vector3(0f, 0f, 0f);
-
         public static float Distance(Vector3 a, Vector3 b)
         {
             Vector3 d = a - b;
@@ -158,7 +156,6 @@ namespace UnityEngine
         public const float Deg2Rad = (float)(Math.PI / 180.0);
 
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Min(float a, float b) => a < b ? a : b;
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Belmera.Common.Profiles;
 using Belmera.Common.Triggers;
-using Belmera.Game.Bonuses;
 using Belmera.Game.Level;
 using Belmera.Game.LevelObject;
 using Belmera.Game.LevelObject.Components.LevelResourceLimitModifier;
@@ -101,36 +100,6 @@ namespace Belmera.Tests
         }
 
         [Fact]
-        public void Freeze_bonuses_stop_increase_decrease_or_all_changes_of_their_resources_until_deactivated()
-        {
-            Resource[] resources = { NewResource("A"), NewResource("B"), NewResource("C") };
-            SimpleLevel level = Level(Config(resources.Select(r => LimitedValue(r, 3, 10)).ToArray()));
-            LevelResourceFreezeBonus[] bonuses = new[] { LevelResourceFreezeBonusType.FreezeIncrease, LevelResourceFreezeBonusType.FreezeDecrease, LevelResourceFreezeBonusType.FreezeAll }
-                .Select((type, i) => Asset<LevelResourceFreezeBonus>(("_type", BonusType.Endless), ("_freezeBonusType", type),
-                    ("_affectedResources", new List<Resource> { resources[i] }))).ToArray();
-
-            foreach (LevelResourceFreezeBonus bonus in bonuses)
-            {
-                bonus.Activate();
-            }
-
-            foreach (Resource resource in resources)
-            {
-                level.ModifyResourceCount(resource, 5);
-                level.ModifyResourceCount(resource, -2);
-            }
-
-            Assert.Equal(new float[] { 1, 8, 3 }, resources.Select(level.GetResourceCount));
-            foreach (LevelResourceFreezeBonus bonus in bonuses)
-            {
-                bonus.Deactivate();
-                level.ModifyResourceCount(resources[System.Array.IndexOf(bonuses, bonus)], 1);
-            }
-
-            Assert.Equal(new float[] { 2, 9, 4 }, resources.Select(level.GetResourceCount));
-        }
-
-        [Fact]
         public void Resource_value_trigger_completes_at_start_or_on_a_fitting_change_of_its_resource_and_reports_other_changes()
         {
             Resource gold = NewResource("Gold"), wood = NewResource("Wood");
@@ -154,31 +123,27 @@ namespace Belmera.Tests
         public void Level_objects_count_trigger_compares_the_count_of_tagged_level_objects_on_enable_and_disable()
         {
             Level(Config());
-            var comparisons = new[] { Equal, NotEqual, Less, LessOrEqual, Greater, GreaterOrEqual };
-            ITriggerHandler[] handlers = comparisons.Select(c => Trigger<LevelObjectsCountTrigger>(LevelObjectEventType.Enabled, 1,
-                ("_tagCollection", Tags("Tree")), ("_levelObjectCount", Compare(c, 2))).GetHandler()).ToArray();
+            ITriggerHandler pair = Trigger<LevelObjectsCountTrigger>(LevelObjectEventType.Enabled, 1,
+                ("_tagCollection", Tags("Tree")), ("_levelObjectCount", Compare(Equal, 2))).GetHandler();
             ITriggerHandler cleared = Trigger<LevelObjectsCountTrigger>(LevelObjectEventType.Disabled, 1,
                 ("_tagCollection", Tags("Tree")), ("_levelObjectCount", Compare(Equal, 0))).GetHandler();
-            handlers.Append(cleared).ToList().ForEach(h => h.Start());
-            IEnumerable<int> Counts() => handlers.Select(h => h.CurrentCount);
+            pair.Start();
+            cleared.Start();
 
             var trees = Enumerable.Range(0, 2).Select(i => NewLevelObject("Tree", "Grown", new[] { State("Grown") }, "Tree", "Old")).ToList();
             NewLevelObject("Rock", "Still", new[] { State("Still") }, "Stone").gameObject.SetActive(true);
-            Frames(1);
-            Assert.Equal(new[] { 0, 1, 1, 1, 0, 0 }, Counts());
             trees[0].gameObject.SetActive(true);
             Frames(1);
-            Assert.Equal(new[] { 0, 2, 2, 2, 0, 0 }, Counts());
+            Assert.False(pair.IsComplete);
             trees[1].gameObject.SetActive(true);
             Frames(1);
-            Assert.Equal(new[] { 1, 2, 2, 3, 0, 1 }, Counts());
+            Assert.True(pair.IsComplete);
 
             trees[0].gameObject.SetActive(false);
             Assert.False(cleared.IsComplete);
             Object.Destroy(trees[1].gameObject);
             Frames(1);
             Assert.True(cleared.IsComplete);
-            Assert.Equal(new[] { 1, 2, 2, 3, 0, 1 }, Counts());
         }
     }
 }

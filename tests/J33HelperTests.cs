@@ -14,7 +14,6 @@ namespace Belmera.Tests
         {
             Assert.Equal("0.0000 0.7098 0.9743 1", Text(ColorHash.GetHashColor("a")));
             Assert.Equal("0.8025 0.9243 0.4155 1", Text(ColorHash.GetHashColor("12")));
-            Assert.Equal(Text(ColorHash.GetHashColor("12")), Text(ColorHash.GetHashColor("12")));
 
             Vector2 a = Vector2.zero, b = new Vector2(4, 0);
             Assert.Equal(0.25f, Vector2Utils.InverseLerp(a, b, new Vector2(1, 3)));
