@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using Belmera.Common.Triggers;
+using Belmera.Game.LevelObject;
 using Belmera.Game.LevelObject.Components.Common.Areas;
 using Belmera.Game.LevelObject.Components.Visibility;
 using Belmera.Game.LevelObject.Components.VisibilityArea;
 using UnityEngine;
 using Xunit;
+using LO = Belmera.Game.LevelObject.LevelObject;
 
 namespace Belmera.Tests
 {
@@ -18,6 +20,16 @@ namespace Belmera.Tests
                 ("_affectedObjectsTags", Tags("unit")), ("_visibilityAreaEffect", effect), ("_areas", new List<Area> { Data<Area>(("_areaRadius", 2f)) })));
             area.gameObject.SetActive(true);
             return area;
+        }
+
+        private static LO Hut(string name, float x, params TriggeredStateTransition[] transitions)
+        {
+            LO hut = NewLevelObject(name, "Shown", new[] { State("Shown", null, transitions), State("Hiding") }, "unit");
+            hut.transform.position = new Vector3(x, 0);
+            Component<VisibilityComponent>(hut, Data<VisibilityComponentState>(("_levelObjectStatesList", StatesList("Shown", "Hiding")),
+                ("_stateType", VisibilityComponentStateType.HiddenIfFullyInInvisibleAreas)));
+            hut.gameObject.SetActive(true);
+            return hut;
         }
 
         [Fact]
@@ -50,6 +62,35 @@ namespace Belmera.Tests
             Assert.Equal(new[] { VisibilityComponentEventType.Hidden, VisibilityComponentEventType.Visible, VisibilityComponentEventType.Hidden, VisibilityComponentEventType.Visible },
                 reports.Select(r => r.EventSubtype));
             Assert.All(reports, r => Assert.Same(visibility, r.Target));
+        }
+
+        [Fact]
+        public void A_fog_enabled_over_huts_that_leave_their_state_when_hidden_hides_them_all_and_reports_its_activation()
+        {
+            NewLevel(Config());
+            LO[] huts = Enumerable.Range(0, 3).Select(i => Hut("Hut" + i, i * 0.5f,
+                Transition(Trigger<VisibilityComponentTrigger>(VisibilityComponentEventType.Hidden, 1, ("_targetType", TriggerWithLevelObjectType.TriggerOwner)), "Hiding"))).ToArray();
+            Frames(2);
+            var activations = Record<VisibilityAreComponentEvent>();
+            Area("Fog", VisibilityAreaEffect.Hide, "On");
+            Frames(3);
+
+            Assert.Equal(VisibilityAreComponentEventType.Activate, activations.Single().EventSubtype);
+            Assert.All(huts, hut => Assert.Equal("Hiding", hut.CurrentStateName));
+        }
+
+        [Fact]
+        public void Areas_and_huts_starting_together_report_only_real_changes_of_visibility()
+        {
+            NewLevel(Config());
+            var reports = Record<VisibilityComponentEvent>();
+            Area("Lantern", VisibilityAreaEffect.Show, "On").transform.position = new Vector3(3, 0);
+            Area("Fog", VisibilityAreaEffect.Hide, "On");
+            Hut("Shed", 0);
+            Hut("Hut", 1.5f);
+            Frames(3);
+
+            Assert.Equal(new[] { "Shed Hidden" }, reports.Select(r => r.Target.name + " " + r.EventSubtype));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Belmera.Game.LevelObject;
 using Belmera.Game.LevelObject.Components.Tooltip;
 using Belmera.Game.LevelObject.Components.UIElementsPositions;
 using Belmera.Game.LevelObject.Components.WaypointSeeker;
@@ -36,6 +37,30 @@ namespace Belmera.Tests
             Assert.Null(tooltip.GetCurrentState());
             Assert.Null(positions.GetUIElementPositionFor(button));
             Assert.Null(seeker.State);
+        }
+
+        [Fact]
+        public void J23_waypoint_seeker_ignores_far_and_other_tagged_waypoints_and_reports_a_near_one_that_appears_later()
+        {
+            NewNavGraph(new[] { Vector2.zero, new Vector2(20, 0) }, (0, 1));
+            Game.LevelObject.LevelObject wolf = NewLevelObject("Wolf", "Seeking", new[]
+            {
+                State("Seeking", null, Transition(Trigger<WaypointSeekerComponentTrigger>(WaypointSeekerComponentEventType.WaypointFound, 1,
+                    ("_targetType", TriggerWithLevelObjectType.TriggerOwner)), "Found")),
+                State("Found")
+            });
+            wolf.transform.position = new Vector3(10, 0);
+            Component<WaypointSeekerComponent>(wolf, ComponentState<WaypointSeekerComponentState>("Seeking", WaypointSeekerComponentStateType.Base,
+                ("_targetTags", Tags("Den", "Lair")), ("_seekingRadius", 3f), ("_seekingPoint", new Vector3(1, 0))));
+            wolf.gameObject.SetActive(true);
+            NewPoint("Far", new Vector2(15, 0), tag: "Den");
+            NewPoint("Camp", new Vector2(11, 0), tag: "Camp");
+            Frames(3);
+            Assert.Equal("Seeking", wolf.CurrentStateName);
+
+            NewPoint("Lair", new Vector2(13.5f, 0), tag: "Lair");
+            Frames(2);
+            Assert.Equal("Found", wolf.CurrentStateName);
         }
     }
 }

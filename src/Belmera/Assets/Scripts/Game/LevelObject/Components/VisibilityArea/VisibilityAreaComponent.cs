@@ -3,11 +3,13 @@ using Belmera.Game.LevelObject.Components.Common.Areas;
 using Belmera.Game.LevelObject.Components.Visibility;
 using Belmera.Utils.Singleton;
 using System.Collections.Generic;
+using System.Linq;
 
 
 namespace Belmera.Game.LevelObject.Components.VisibilityArea {
     public class VisibilityAreaComponent : AbstractAreaComponent<VisibilityAreaComponentState, VisibilityComponent> {
         private HashSet<VisibilityComponent> _lastAffectedComponents;
+        private bool _checkingAllObjects;
 
         public VisibilityAreaEffect VisibilityAreaEffect => CurrentState.VisibilityAreaEffect;
         public IEnumerable<Area> areas => CurrentState.Areas;
@@ -19,7 +21,9 @@ namespace Belmera.Game.LevelObject.Components.VisibilityArea {
         }
 
         protected override void OnActivationComplete() {
+            _checkingAllObjects = true;
             base.OnActivationComplete();
+            _checkingAllObjects = false;
             UpdateAffectedObjects();
 
             SceneSingleton<EventManager>.Instance.DispatchEvent(new VisibilityAreComponentEvent(VisibilityAreComponentEventType.Activate, this));
@@ -35,19 +39,21 @@ namespace Belmera.Game.LevelObject.Components.VisibilityArea {
 
         protected override void OnAreasChanged() {
             base.OnAreasChanged();
-            UpdateAffectedObjects();
+            if (!_checkingAllObjects) {
+                UpdateAffectedObjects();
+            }
         }
 
 
         private void UpdateAffectedObjects() {
             _lastAffectedComponents.ExceptWith(AffectedComponents);
-            foreach (VisibilityComponent component in _lastAffectedComponents) {
+            foreach (VisibilityComponent component in _lastAffectedComponents.ToList()) {
                 component.RemoveArea(this);
             }
             _lastAffectedComponents.Clear();
             _lastAffectedComponents.UnionWith(AffectedComponents);
 
-            foreach (VisibilityComponent component in _lastAffectedComponents) {
+            foreach (VisibilityComponent component in _lastAffectedComponents.ToList()) {
                 component.AddArea(this);
             }
         }
