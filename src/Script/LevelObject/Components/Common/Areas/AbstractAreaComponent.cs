@@ -120,11 +120,13 @@ namespace Belmera.Game.LevelObject.Components.Common.Areas
         {
             foreach (var levelObject in SceneSingleton<Level.Level>.Instance.LevelObjects)
             {
-                CheckLevelObject(levelObject);
+                CheckLevelObject(levelObject, false);
             }
+
+            OnAreasChanged();
         }
 
-        private void CheckLevelObject(LevelObject levelObject)
+        private void CheckLevelObject(LevelObject levelObject, bool notifyAreasChanged = true)
         {
             var affectedComponent = GetAffectedComponentOfLevelObject(levelObject);
             if (affectedComponent == null || !affectedComponent.Active || CurrentState == null)
@@ -148,7 +150,10 @@ namespace Belmera.Game.LevelObject.Components.Common.Areas
                 _affectedLevelObjectsInAreas.Remove(levelObject);
             }
 
-            OnAreasChanged();
+            if (notifyAreasChanged)
+            {
+                OnAreasChanged();
+            }
         }
 
         private bool PointIsInAreas(Vector3 point)

@@ -9,7 +9,6 @@ using System.Linq;
 namespace Belmera.Game.LevelObject.Components.VisibilityArea {
     public class VisibilityAreaComponent : AbstractAreaComponent<VisibilityAreaComponentState, VisibilityComponent> {
         private HashSet<VisibilityComponent> _lastAffectedComponents;
-        private bool _checkingAllObjects;
 
         public VisibilityAreaEffect VisibilityAreaEffect => CurrentState.VisibilityAreaEffect;
         public IEnumerable<Area> areas => CurrentState.Areas;
@@ -21,10 +20,7 @@ namespace Belmera.Game.LevelObject.Components.VisibilityArea {
         }
 
         protected override void OnActivationComplete() {
-            _checkingAllObjects = true;
             base.OnActivationComplete();
-            _checkingAllObjects = false;
-            UpdateAffectedObjects();
 
             SceneSingleton<EventManager>.Instance.DispatchEvent(new VisibilityAreComponentEvent(VisibilityAreComponentEventType.Activate, this));
         }
@@ -39,9 +35,7 @@ namespace Belmera.Game.LevelObject.Components.VisibilityArea {
 
         protected override void OnAreasChanged() {
             base.OnAreasChanged();
-            if (!_checkingAllObjects) {
-                UpdateAffectedObjects();
-            }
+            UpdateAffectedObjects();
         }
 
 
