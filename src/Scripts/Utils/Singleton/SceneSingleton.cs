@@ -15,7 +15,8 @@ namespace Belmera.Utils.Singleton
         {
             get
             {
-                if (_instance == null && _destroyedFrame != Time.frameCount)
+                bool tornDown = _destroyedFrame == Time.frameCount;
+                if (_instance == null && !tornDown)
                 {
                     _instance = FindObjectOfType<T>();
                     if (_instance == null && !typeof(T).IsAbstract)
@@ -24,7 +25,7 @@ namespace Belmera.Utils.Singleton
                     }
                 }
 
-                return _destroyedFrame == Time.frameCount || _instance == null ? null : _instance;
+                return tornDown || _instance == null ? null : _instance;
             }
         }
 
