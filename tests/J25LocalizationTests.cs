@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Belmera.Common.Localization;
 using UnityEngine;
 using Xunit;
@@ -27,8 +28,11 @@ namespace Belmera.Tests
             Application.systemLanguage = SystemLanguage.French;
             var reports = Record<LocalizationEvent>();
             var manager = new GameObject("Localization").AddComponent<LocalizationManager>();
+            string heard = null;
+            Events.AddEventListener<LocalizationEvent>(e => heard = manager.GetString("Language"));
             Frames(2);
 
+            Assert.Equal("English", heard);
             Assert.Equal(SystemLanguage.English, LocalizationManager.CurrentLanguege);
             Assert.Equal("English", PlayerPrefs.GetString("Languege"));
             Assert.Equal("English", manager.GetString("Language"));
@@ -56,6 +60,8 @@ namespace Belmera.Tests
             Console.SetOut(log);
 
             var manager = new GameObject("Localization").AddComponent<LocalizationManager>();
+            typeof(LocalizationManager).GetField("loadedLocale", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Assert.Empty(LocalizationManager.GetImagesList("fla"));
             Frames(3);
             Assert.Equal(SystemLanguage.German, LocalizationManager.CurrentLanguege);
             Assert.Equal("Hallo Tschuess", manager.GetString("Hello") + " " + manager.GetString("Bye"));
@@ -66,11 +72,14 @@ namespace Belmera.Tests
                 LocalizationManager.GetImagesList("fla").Single()));
             Assert.Same(flag, LocalizationManager.GetImageInEditor("flag.png"));
 
+            File.WriteAllBytes(Path.Combine(root, "Default", "logo.png"), png);
+            Application.platform = RuntimePlatform.LinuxPlayer; // a desktop player's image paths get file:// too
             manager.StartCoroutine(LocalizationManager.LoadLocale(SystemLanguage.Russian));
-            Frames(4);
+            Frames(5);
             Assert.Equal(SystemLanguage.Unknown, LocalizationManager.CurrentLanguege);
             Assert.Equal("Hi Bye", manager.GetString("Hello") + " " + manager.GetString("Bye"));
             Assert.Null(manager.GetImage("flag.png"));
+            Assert.Equal(4, manager.GetImage("logo.png").texture.width);
         }
     }
 }

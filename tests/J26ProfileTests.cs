@@ -47,6 +47,15 @@ namespace Belmera.Tests
             PlayerProfile ann = profiles.GetActiveProfile<PlayerProfile>();
             Assert.Equal("Ann 0.3 1 5", $"{ann.PlayerName} {ann.MusicVolume} {ann.SoundVolume} {ann.GetPersistentResourceCount("Gold")}");
             Assert.False(ProfileManager.CurrentProfileCorrupted);
+
+            profiles.DeleteProfile<PlayerProfile>("Ben");
+            profiles.DeleteProfile<PlayerProfile>("Ann");
+            Assert.Null(profiles.GetActiveProfile<PlayerProfile>());
+            Assert.Empty(ProfileFiles());
+            string collection = Path.Combine(ProfileManager.ProfilesPath, "profiles.collection");
+            File.Delete(collection);
+            Restart(profiles);
+            Assert.True(File.Exists(collection));
         }
 
         [Fact]

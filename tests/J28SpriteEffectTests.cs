@@ -30,6 +30,10 @@ namespace Belmera.Tests
             renderer.sprite = new Sprite { name = "second" };
             Frames(1);
             Assert.Equal("first LevelObjects 4 True", $"{fade.sprite} {fade.sortingLayerName} {fade.sortingOrder} {fade.gameObject.activeSelf}");
+            Frames(24);
+            Assert.Equal(0.5f, renderer.color.a, 3);
+            Frames(26);
+            Assert.Equal((false, 1f), (fade.gameObject.activeSelf, renderer.color.a));
             renderer.sprite = new Sprite { name = "third" };
             Frames(1);
             Assert.Equal("second", fade.sprite.name);

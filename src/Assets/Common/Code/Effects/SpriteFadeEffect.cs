@@ -67,11 +67,13 @@ namespace Belmera.Common.Effects
                     _effectRenderer.sprite = _targetSprite;
                     _targetSprite = _originalRenderer.sprite;                    
                     _effectRenderer.gameObject.SetActive(true);
+                    _transitionProgress = 0;
                     isLocked = true;
                 }                
 
                 if (_transitionProgress < 1)
                 {
+                    _transitionProgress = Mathf.Min(_transitionProgress + 0.02f, 1);
                     _effectRenderer.sortingOrder = _originalRenderer.sortingOrder;
 
                     var color = _originalRenderer.color;

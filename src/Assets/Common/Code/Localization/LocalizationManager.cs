@@ -135,12 +135,6 @@ namespace Belmera.Common.Localization
             }
 
 
-            if (Application.isPlaying)
-            {
-                SceneSingleton<Events.EventManager>.Instance.DispatchEvent(
-                    new LocalizationEvent(LocalizationEventType.StringsLoaded));
-            }
-
             localeTuple = new Tuple<string, Locale>(localeDir, new Locale(SysLang, localeConnectionsDictionary));
 
 
@@ -151,11 +145,21 @@ namespace Belmera.Common.Localization
             loadedLocale = localeTuple.Item2;
             
             IsInited = true;
+
+            if (Application.isPlaying)
+            {
+                SceneSingleton<Events.EventManager>.Instance.DispatchEvent(
+                    new LocalizationEvent(LocalizationEventType.StringsLoaded));
+            }
             yield return null;
         }
 
         public static List<string> GetKeysList(string partOfKey)
         {
+            if (loadedLocale == null)
+            {
+                return new List<string>();
+            }
             return new List<string>(loadedLocale.Strings.Keys).Where(key => key.Contains(partOfKey)).Take(15).ToList();
         }
 
@@ -166,12 +170,16 @@ namespace Belmera.Common.Localization
                 SceneSingleton<LocalizationManager>.Instance.StartCoroutine(
                     LocalizationManager.LoadLocale());
             }
+            if (loadedLocale == null)
+            {
+                return new List<string>();
+            }
             return new List<string>(loadedLocale.Images.Keys).Where(imageName => imageName.Contains(partOfName)).Take(15).ToList();
         }
 
         public static string GetStringInEditor(string key)
         {
-            if (string.IsNullOrEmpty(key))
+            if (string.IsNullOrEmpty(key) || loadedLocale == null)
             {
                 return "";
             }
@@ -186,7 +194,7 @@ namespace Belmera.Common.Localization
 
         public static Sprite GetImageInEditor(string imageName)
         {
-            if (string.IsNullOrEmpty(imageName))
+            if (string.IsNullOrEmpty(imageName) || loadedLocale == null)
             {
                 return null;
             }
@@ -222,6 +230,11 @@ namespace Belmera.Common.Localization
                     }
 
                     yield return localFile;
+
+                if (!string.IsNullOrEmpty(localFile.error))
+                {
+                    continue;
+                }
 
                     var texture = localFile.texture;
                     var sprite = Sprite.Create(
@@ -283,7 +296,7 @@ namespace Belmera.Common.Localization
 
             }
 
-            var paths=new string[3];
+            var paths=new string[0];
             try
             {
 
@@ -307,7 +320,7 @@ namespace Belmera.Common.Localization
                     localeDir + "/top logo.png"
                 };
             }
-            if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.OSXEditor)
+            if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer)
             {
                 for (int i = 0; i < paths.Length; i++)
                 {
@@ -326,6 +339,11 @@ namespace Belmera.Common.Localization
                 var localFile = new WWW(path);
 
                 yield return localFile;
+
+                if (!string.IsNullOrEmpty(localFile.error))
+                {
+                    continue;
+                }
 
                     var texture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
                     localFile.LoadImageIntoTexture(texture);

@@ -46,7 +46,10 @@ namespace Belmera.Common.Profiles
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            SaveActiveProfile();
+            if (_activeProfile != null)
+            {
+                SaveActiveProfile();
+            }
             SaveProfileCollection();
         }
 
@@ -114,7 +117,7 @@ namespace Belmera.Common.Profiles
         }
 
         /// <summary>
-        /// Deletes a player profile and, if it was active, sets the first remaining profile as active.
+        /// Deletes a player profile and, if it was active, sets the first remaining profile as active (none when no profile remains).
         /// </summary>
         public void DeleteProfile<TPlayerProfile>(string profileName)
             where TPlayerProfile : PlayerProfile, new()
@@ -123,7 +126,15 @@ namespace Belmera.Common.Profiles
 
             if (_profileCollection.ActiveProfileName == profileName)
             {
-                SetActiveProfile<TPlayerProfile>(_profileCollection.ProfileNames[0]);
+                if (_profileCollection.ProfileNames.Count > 0)
+                {
+                    SetActiveProfile<TPlayerProfile>(_profileCollection.ProfileNames[0]);
+                }
+                else
+                {
+                    _profileCollection.ActiveProfileName = null;
+                    _activeProfile = null;
+                }
             }
 
             File.Delete(Path.Combine(_profilesPath, profileName + ".profile"));
@@ -166,7 +177,7 @@ namespace Belmera.Common.Profiles
         /// </summary>
         private void SaveActiveProfile()
         {
-            var profileFile = File.Open(Path.Combine(_profilesPath, _activeProfile.PlayerName + ".profile"), FileMode.Create);
+            using var profileFile = File.Open(Path.Combine(_profilesPath, _activeProfile.PlayerName + ".profile"), FileMode.Create);
             var formatter = new BinaryFormatter
             {
                 Binder = new VersionDeserializationBinder()
@@ -180,7 +191,7 @@ namespace Belmera.Common.Profiles
         {
             try
             {
-                var profileCollectionFile = File.Open(_profileCollectionPath, FileMode.Create);
+                using var profileCollectionFile = File.Open(_profileCollectionPath, FileMode.Create);
                 var formatter = new BinaryFormatter
                 {
                     Binder = new VersionDeserializationBinder()
@@ -189,8 +200,9 @@ namespace Belmera.Common.Profiles
                 formatter.Serialize(profileCollectionFile, _profileCollection);
                 profileCollectionFile.Close();
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                UnityEngine.Debug.LogException(exception);
             }
         }
 
@@ -224,16 +236,14 @@ namespace Belmera.Common.Profiles
             {
                 _profileCollection = new ProfileCollection();
             }
-            else
-            {
-                var profileFiles = Directory.GetFiles(_profilesPath, "*.profile").Select(Path.GetFileNameWithoutExtension).ToList();
-                _profileCollection.ProfileNames.RemoveAll(p => !profileFiles.Contains(p));
-                _profileCollection.ProfileNames.AddRange(profileFiles.Where(p => !_profileCollection.ProfileNames.Contains(p)));
 
-                if (!_profileCollection.ProfileNames.Contains(_profileCollection.ActiveProfileName))
-                {
-                    _profileCollection.ActiveProfileName = _profileCollection.ProfileNames.Count > 0 ? _profileCollection.ProfileNames[0] : null;
-                }
+            var profileFiles = Directory.GetFiles(_profilesPath, "*.profile").Select(Path.GetFileNameWithoutExtension).ToList();
+            _profileCollection.ProfileNames.RemoveAll(p => !profileFiles.Contains(p));
+            _profileCollection.ProfileNames.AddRange(profileFiles.Where(p => !_profileCollection.ProfileNames.Contains(p)));
+
+            if (!_profileCollection.ProfileNames.Contains(_profileCollection.ActiveProfileName))
+            {
+                _profileCollection.ActiveProfileName = _profileCollection.ProfileNames.Count > 0 ? _profileCollection.ProfileNames[0] : null;
             }
 
             if (!string.IsNullOrEmpty(_profileCollection.ActiveProfileName))

@@ -61,6 +61,7 @@ namespace Belmera.Common.Events
             }
 
             _delegates[type] = (Action<BaseEvent>)Delegate.Remove(_delegates[type], _actions[eventDelegate]);
+            _actions.Remove(eventDelegate);
         }
 
         /// <summary>
