@@ -163,6 +163,9 @@ namespace UnityEngine
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Abs(float f) => Math.Abs(f);
+
+        /// <summary>Whether two floats are equal within float rounding: a millionth of the larger, and never less than a tiny absolute margin.</summary>
+        public static bool Approximately(float a, float b) => Math.Abs(a - b) <= Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-38f);
     }
 
     public static class Random

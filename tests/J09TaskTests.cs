@@ -256,5 +256,48 @@ namespace Belmera.Tests
             Assert.Null(work.GetNearestFreeWaypointWithDistance(basePoint).Item1);
             Until(() => tasks.Last().EventSubtype == TaskManagerEventType.TaskStarted);
         }
+
+        [Fact]
+        public void A_worker_of_the_task_done_that_fits_no_cost_of_the_next_task_leaves_the_costs_to_other_workers()
+        {
+            World(0);
+            WorkerResource soldier = WorkerRes("Soldier");
+            NewSite(NewTask(NewTask(null, (Peasant, 2)), (Peasant, 1), (soldier, 1)), Work(WorkStateType.WorkStartsWithAllWorkers, 1), 24, 28);
+            NewWorker("M1", 4, Peasant);
+            NewWorker("S1", 2, soldier);
+            NewWorker("M2", 1, Peasant);
+            var tasks = Record<TaskInQueueEvent>();
+            Frames(2);
+
+            Tasks.AddTask(Site, Site.CurrentState.Tasks[0]);
+            Until(() => tasks.Count(t => t.EventSubtype == TaskManagerEventType.TaskQueued) == 2);
+            TaskInQueue next = tasks.Last(t => t.EventSubtype == TaskManagerEventType.TaskQueued).Target;
+            Until(() => next.Workers.Count == 2);
+            Assert.Equal(new[] { "M1", "M2" }, next.Workers.Select(w => w.name));
+        }
+
+        [Fact]
+        public void Tasks_done_in_the_same_frame_each_queue_their_next_task_on_the_target_of_the_task_done()
+        {
+            World(0);
+            LO market = NewLevelObject("Market", "Open", new[] { State("Open") });
+            market.gameObject.SetActive(true);
+            var chops = new List<Task>();
+            foreach (string tag in new[] { "a", "b" })
+            {
+                Task haul = Fill(NewTask(null), ("_targetType", TaskTargetType.PreviousTaskTarget));
+                chops.Add(Fill(NewTask(haul), ("_targetType", TaskTargetType.LevelObjectWithTags), ("_targetTags", Tags(tag))));
+                LO forest = NewLevelObject(tag, "Wood", new[] { State("Wood", null, Transition(Owner<TaskTrigger>(TaskManagerEventType.TaskQueued), "Felling")), State("Felling") }, tag);
+                Component<WorkComponent>(forest, Work(WorkStateType.WorkStartsWithoutWorkers, 1, "Felling"));
+                forest.gameObject.SetActive(true);
+            }
+
+            var tasks = Record<TaskInQueueEvent>();
+            Frames(2);
+            chops.ForEach(chop => Tasks.AddTask(market, chop));
+            Frames(15);
+            Assert.Equal(new[] { "a", "b" }, tasks.Where(t => t.EventSubtype == TaskManagerEventType.TaskQueued && t.Target.Task.NextTask == null)
+                .Select(t => t.Target.Target.name));
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Belmera.Game.Bonuses.LevelObjectBonuses;
 using Belmera.Game.Bonuses.LevelObjectBonuses.Speed;
 using Belmera.Game.LevelObject.Components.Work;
@@ -65,6 +66,25 @@ namespace Belmera.Tests
             Assert.Equal(0, Level.GetResourceCount(Gold));
             Frames(60);
             Assert.Equal(16, Level.GetResourceCount(Gold));
+        }
+
+        [Fact]
+        public void Work_running_when_a_task_is_queued_runs_once_and_workers_as_near_to_both_workpoints_take_one_each()
+        {
+            World(0);
+            WorkComponent work = NewSite(NewTask(null, (Peasant, 2)), Work(WorkStateType.WorkStartsWithoutWorkers, 8, "Site,House"), 18, 22);
+            NewWorker("Middle", 20, Peasant);
+            NewWorker("Far", 2, Peasant);
+            var reports = Record<WorkComponentEvent>();
+            var tasks = Record<TaskInQueueEvent>();
+            Frames(2);
+            Assert.True(work.WorkStarted);
+
+            Tasks.AddTask(Site, Site.CurrentState.Tasks[0]);
+            Until(() => Site.CurrentStateName == "House");
+            Frames(2);
+            Assert.Equal(new[] { "Middle", "Far" }, tasks[0].Target.Workers.Select(w => w.name));
+            Assert.Single(reports, r => r.EventSubtype == WorkComponentEventType.WorkComplete);
         }
     }
 }

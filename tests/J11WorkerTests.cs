@@ -74,6 +74,25 @@ namespace Belmera.Tests
         }
 
         [Fact]
+        public void A_task_held_on_entering_a_state_fires_its_filtered_trigger_only_when_the_task_is_allowed()
+        {
+            World(0);
+            Task build = NewTask(null, (Peasant, 1));
+            NewSite(build, Work(WorkStateType.WorkStartsWithOneWorker, 2), 24);
+            LO worker = NewWorker("Peasant", 2, Peasant, extra: State("Resting", null, Transition(Trigger<LevelTrigger>(LevelEventType.LevelStarted), "Idle")));
+            Frames(2);
+            var idle = (TriggerHandler<WorkerComponentEvent, WorkerComponentEventType, WorkerComponent>)worker.CurrentState.StateTransitions[0].TriggerHandler;
+            idle.Trigger.Set("_possibleTasks", new List<Task> { NewTask(null) });
+            worker.CurrentStateName = "Resting";
+            Tasks.AddTask(Site, build);
+            Frames(2);
+
+            Level.Started = true;
+            Frames(2);
+            Assert.Equal("Idle", worker.CurrentStateName);
+        }
+
+        [Fact]
         public void A_filtered_trigger_judges_the_reported_task_when_the_work_target_leaves_its_work_state_while_the_work_runs()
         {
             World(0);

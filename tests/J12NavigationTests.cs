@@ -36,6 +36,17 @@ namespace Belmera.Tests
         }
 
         [Fact]
+        public void Points_at_the_ends_of_a_vertical_edge_are_joined_along_it_until_an_obstacle_on_it_blocks_the_way()
+        {
+            NavGraph graph = NewNavGraph(new[] { Vector2.zero, new Vector2(0, 10) }, (0, 1));
+            NavGraphPoint bottom = NewPoint("Bottom", Vector2.zero), top = NewPoint("Top", new Vector2(0, 10));
+            Assert.Equal(9f, graph.GetPath(bottom.AffectedEdges, top.AffectedEdges), 3);
+
+            NewPoint("Rock", new Vector2(0, 5), obstacle: true);
+            Assert.Equal(float.MaxValue, graph.GetPath(bottom.AffectedEdges, top.AffectedEdges));
+        }
+
+        [Fact]
         public void NavGraphAgentTrigger_waits_while_obstacles_block_both_routes_and_completes_once_one_is_removed()
         {
             NewNavGraph(new[] { new Vector2(0, 0), new Vector2(10, 0), new Vector2(20, 0), new Vector2(10, 10) }, (0, 1), (1, 2), (0, 3), (3, 2));
@@ -52,6 +63,7 @@ namespace Belmera.Tests
             trapped.gameObject.AddComponent<NavGraphAgent>();
             trapped.gameObject.SetActive(true);
 
+            Trigger<NavGraphAgentTrigger>(NavGraphEventType.BlockersUpdated, 1, ("_targetPointTag", "Exit")).GetHandler().Start();
             Frames(3);
             Assert.Equal("Stuck", trapped.CurrentStateName);
             slide.gameObject.SetActive(false);

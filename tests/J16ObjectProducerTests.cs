@@ -60,6 +60,10 @@ namespace Belmera.Tests
             Frames(4, 0.25f);
             Assert.True(produced.IsComplete);
             Assert.Equal(2, Sheep().Count);
+
+            Producer(BaseProducerComponentStateType.OneTimeProducing, ("_nearestPointTag", "Exit"), ("_objects", new List<ProducedObjectDescription> { Produced("Idle") }));
+            Frames(5, 0.25f);
+            Assert.Equal(3, Sheep().Count);
         }
 
         [Fact]

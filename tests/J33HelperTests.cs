@@ -10,9 +10,10 @@ namespace Belmera.Tests
         private static string Text(Color c) => $"{c.r:0.0000} {c.g:0.0000} {c.b:0.0000} {c.a}";
 
         [Fact]
-        public void J33_hash_colour_from_the_sines_of_the_digit_sum_inverse_lerp_rotation_and_projection_onto_a_segment()
+        public void J33_hash_colour_from_the_sines_of_the_character_sum_inverse_lerp_rotation_and_projection_onto_a_segment()
         {
-            Assert.Equal("0.0000 0.7098 0.9743 1", Text(ColorHash.GetHashColor("a")));
+            Assert.Equal("0.3819 0.2068 0.3656 1", Text(ColorHash.GetHashColor("a")));
+            Assert.NotEqual(ColorHash.GetHashColor("a"), ColorHash.GetHashColor("b"));
             Assert.Equal("0.8025 0.9243 0.4155 1", Text(ColorHash.GetHashColor("12")));
 
             Vector2 a = Vector2.zero, b = new Vector2(4, 0);

@@ -17,7 +17,7 @@ namespace Belmera.Utils
                 return ColorsHashDictionary[inputString];
             }
 
-            double sum = inputString.Select((t, i) => char.GetNumericValue(inputString, i)).Sum();
+            double sum = inputString.Select((t, i) => char.IsDigit(t) ? char.GetNumericValue(inputString, i) : t).Sum();
 
             string decimalDivider = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 

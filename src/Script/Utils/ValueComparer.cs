@@ -26,9 +26,9 @@ namespace Belmera.Utils
             switch (_comparison)
             {
                 case ComparisonType.Equal:
-                    return Math.Abs(value - _value) < float.Epsilon;
+                    return Mathf.Approximately(value, _value);
                 case ComparisonType.NotEqual:
-                    return Math.Abs(value - _value) >= float.Epsilon;
+                    return !Mathf.Approximately(value, _value);
                 case ComparisonType.Less:
                     return value < _value;
                 case ComparisonType.LessOrEqual:

@@ -157,6 +157,7 @@ namespace Belmera.Game.LevelObject
         private void RefreshState()
         {
             bool stateIsDifferent = CurrentState == null || CurrentState.Name != _currentStateName;
+            CurrentState = null;
 
             foreach (var levelObjectState in _states)
             {

@@ -134,7 +134,7 @@ namespace Belmera.Game.NavGraph
             return GetEnumerator();
         }
 
-        public int Count { get; }
+        public int Count => 1;
 
         public bool ContainsKey(int key)
         {

@@ -14,6 +14,8 @@ namespace Belmera.Game.LevelObject.Components
     {
         [SerializeField] private List<TComponentState> _componentStates;
 
+        private Coroutine _delayedActivationCoroutine;
+
         public bool Active { get; private set; }
         protected TComponentState CurrentState { get; private set; }
         protected List<TComponentState> ComponentStates => _componentStates;
@@ -108,7 +110,11 @@ namespace Belmera.Game.LevelObject.Components
             CurrentState = newState;
             ActivateCurrentState();
             
-            StartCoroutine(DelayedActivation());
+            if (_delayedActivationCoroutine != null)
+            {
+                StopCoroutine(_delayedActivationCoroutine);
+            }
+            _delayedActivationCoroutine = StartCoroutine(DelayedActivation());
         }
 
         private IEnumerator DelayedActivation()
@@ -119,6 +125,10 @@ namespace Belmera.Game.LevelObject.Components
 
         private void Deactivate()
         {
+            if (_delayedActivationCoroutine != null)
+            {
+                StopCoroutine(_delayedActivationCoroutine);
+            }
             DeactivateCurrentState();
             Active = false;
             CurrentState = default(TComponentState);

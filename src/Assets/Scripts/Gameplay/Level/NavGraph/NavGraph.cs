@@ -105,6 +105,15 @@ namespace Belmera.Game.NavGraph
                 Edge edge = _edges[i];
                 Vector2 edgeVertex1 = _vertices[edge.Vertex1];
                 Vector2 edgeVertex2 = _vertices[edge.Vertex2];
+                Vector2 edgeCenter = center;
+
+                // a vertical edge has no line equation: solve it with x and y swapped, which keeps the positions on the edge
+                if (edgeVertex1.x == edgeVertex2.x)
+                {
+                    edgeVertex1 = new Vector2(edgeVertex1.y, edgeVertex1.x);
+                    edgeVertex2 = new Vector2(edgeVertex2.y, edgeVertex2.x);
+                    edgeCenter = new Vector2(center.y, center.x);
+                }
 
                 // get a and b from line equation y = a * x + b
                 float a = (edgeVertex2.y - edgeVertex1.y) / (edgeVertex2.x - edgeVertex1.x);
@@ -115,11 +124,11 @@ namespace Belmera.Game.NavGraph
 
                 // b1 = 2 * a * b = 2 * a * (edge.Vertex1.y - a * edge.Vertex1.x) = 2 * a * edge.Vertex1.y - 2 * a^2 * edge.Vertex1.x
                 // b1 -= 2 * circle.x + 2 * a * circle.y = 2 * a * edge.Vertex1.y - 2 * a^2 * edge.Vertex1.x - 2 * circle.x - 2 * a * circle.y ;
-                float b1 = 2f * a * b - 2 * center.x - 2 * a * center.y;
+                float b1 = 2f * a * b - 2 * edgeCenter.x - 2 * a * edgeCenter.y;
 
                 // c1 = circle.x^2 + b^2 + circle.y^2 - 2 * b * circle.y - radius^2
                 // c1 = circle.x^2 + (edge.Vertex1.y - a * edge.Vertex1.x)^2 + circle.y^2 - 2 * (edge.Vertex1.y - a * edge.Vertex1.x) * circle.y - radius^2
-                float c1 = center.x * center.x + b * b + center.y * center.y - 2 * b * center.y - radius * radius;
+                float c1 = edgeCenter.x * edgeCenter.x + b * b + edgeCenter.y * edgeCenter.y - 2 * b * edgeCenter.y - radius * radius;
 
                 float D = b1 * b1 - 4 * a1 * c1;
 
@@ -365,7 +374,7 @@ namespace Belmera.Game.NavGraph
                     foreach (float tempPosition2 in positions2)
                     {
                         float dist = Mathf.Abs(tempPosition1 - tempPosition2);
-                        if (dist < closestDistance)
+                        if (dist < closestDistance && tempPosition1 >= 0 && tempPosition2 >= 0)
                         {
                             if(!_obstacles.Any(o => (o > tempPosition1 && o < tempPosition2) || (o < tempPosition1 && o > tempPosition2)))
                             {

@@ -102,9 +102,7 @@ namespace Belmera.Game.LevelObject.Components.Work
 
             foreach (var workpoint in workpoints)
             {
-                var dist = SceneSingleton<NavGraph.NavGraph>.Instance
-                    .GetPath(worker.GetComponent<NavGraph.NavGraphAgent>(), workpoint.AffectedEdges);
-                if (dist != workpointInfo.Item2)
+                if (!ReferenceEquals(workpoint.AffectedEdges, workpointInfo.Item1))
                 {
                     continue;
                 }
@@ -336,6 +334,10 @@ namespace Belmera.Game.LevelObject.Components.Work
             }
 
             _workStartedWithTask = CurrentTask;
+            if (_workCoroutine != null)
+            {
+                StopCoroutine(_workCoroutine);
+            }
             _workCoroutine = StartCoroutine(PerformWork());
         }
 

@@ -20,7 +20,6 @@ namespace Belmera.Game.TaskManagement
         private List<WorkerComponent> _taskWorkers;
         private List<TaskInQueue> _tasksQueue;
         private Coroutine _taskCoroutine;
-        private Coroutine _deferrendNextTaskCoroutine;
 
         protected override void Init()
         {
@@ -47,7 +46,7 @@ namespace Belmera.Game.TaskManagement
             _taskWorkers.Remove(workerComponent);
         }
 
-        public void AddTask(LevelObject.LevelObject taskInitiator, Task task, List<WorkerComponent> taskWorkers = null)
+        public void AddTask(LevelObject.LevelObject taskInitiator, Task task, List<WorkerComponent> taskWorkers = null, LevelObject.LevelObject previousTaskTarget = null)
         {
             if(_tasksQueue.Any(existingTask => existingTask.Initiator == taskInitiator && existingTask.Task == task)) return;
             if (!task.IsTaskAvailable(taskInitiator)) return;
@@ -56,8 +55,10 @@ namespace Belmera.Game.TaskManagement
             switch (task.TargetType)
             {
                 case TaskTargetType.TaskInitiator:
-                case TaskTargetType.PreviousTaskTarget:
                     target = taskInitiator;
+                    break;
+                case TaskTargetType.PreviousTaskTarget:
+                    target = previousTaskTarget;
                     break;
                 case TaskTargetType.LevelObjectWithTags:
                     target = SceneSingleton<Level.Level>.Instance.GetLevelObjectByTags(task.TargetTags);
@@ -69,7 +70,6 @@ namespace Belmera.Game.TaskManagement
             if (target == null) return;
             
             var taskInQueue = new TaskInQueue(task, taskInitiator, target);
-            TaskCost usedTaskCost = null;
             _tasksQueue.Add(taskInQueue);
             SceneSingleton<EventManager>.Instance.DispatchEvent(new TaskInQueueEvent(TaskManagerEventType.TaskQueued, taskInQueue));
             UpdateLevelResources(taskInQueue, -1);
@@ -77,6 +77,7 @@ namespace Belmera.Game.TaskManagement
             if (taskWorkers == null) return;
             foreach (var taskWorker in taskWorkers)
             {
+                TaskCost usedTaskCost = null;
                 foreach (var taskCost in taskInQueue.WorkerCosts)
                 {
                     if(!taskWorker.WorkerResource.CanActAS(taskCost.Resource as WorkerResource)) continue;
@@ -131,11 +132,7 @@ namespace Belmera.Game.TaskManagement
             SceneSingleton<EventManager>.Instance?.DispatchEvent(new TaskInQueueEvent(TaskManagerEventType.TaskComplete, taskInQueue));
             if(taskInQueue.Task.NextTask != null)
             {
-                if (_deferrendNextTaskCoroutine != null)
-                {
-                    StopCoroutine(_deferrendNextTaskCoroutine);
-                }
-                _deferrendNextTaskCoroutine = StartCoroutine(AddDeferredNextTask(taskInQueue, taskInQueue.Workers));
+                StartCoroutine(AddDeferredNextTask(taskInQueue, taskInQueue.Workers));
             }
             _tasksQueue.Remove(taskInQueue);
         }
@@ -143,7 +140,7 @@ namespace Belmera.Game.TaskManagement
         private IEnumerator AddDeferredNextTask(TaskInQueue taskInQueue, List<WorkerComponent> workers)
         {
             yield return new WaitForEndOfFrame();
-            AddTask(taskInQueue.Initiator, taskInQueue.Task.NextTask, workers);
+            AddTask(taskInQueue.Initiator, taskInQueue.Task.NextTask, workers, taskInQueue.Target);
         }
 
         private static void UpdateLevelResources(TaskInQueue taskInQueue, int modifier)

@@ -129,17 +129,17 @@ namespace Belmera.Game.LevelObject.Components.Common.Areas
         private void CheckLevelObject(LevelObject levelObject, bool notifyAreasChanged = true)
         {
             var affectedComponent = GetAffectedComponentOfLevelObject(levelObject);
-            if (affectedComponent == null || !affectedComponent.Active || CurrentState == null)
+            if (affectedComponent == null || CurrentState == null)
             {
                 return;
             }
 
-            if (!CurrentState.AffectedObjectsTags.HasIntersection(affectedComponent.LevelObject.TagCollection))
+            if (!affectedComponent.Active || !CurrentState.AffectedObjectsTags.HasIntersection(affectedComponent.LevelObject.TagCollection))
             {
-                return;
+                _affectedLevelObjectsInAreas.Remove(levelObject);
+                _affectedLevelObjectsOutsideAreas.Remove(levelObject);
             }
-
-            if (PointIsInAreas(affectedComponent.AffectedPoint))
+            else if (PointIsInAreas(affectedComponent.AffectedPoint))
             {
                 _affectedLevelObjectsInAreas.Add(levelObject);
                 _affectedLevelObjectsOutsideAreas.Remove(levelObject);

@@ -19,6 +19,7 @@ namespace Belmera.Game.LevelObject.Components.Runner
             NeededCount = neededCount;
             EventType = eventType;
             Trigger = trigger;
+            _navGraphPoints = new NavGraphPoint[0];
         }
 
         public NavGraphAgentTriggerHandler(

@@ -29,7 +29,7 @@ namespace Belmera.Game.LevelObject.Components.Worker {
                 }
 
                 if (EventType == WorkerComponentEventType.TaskRecieved && workerComponentTriggerHandler.Target.CurrentTask != null) {
-                    return true;
+                    return _possibleTasks.Count == 0 || _possibleTasks.Contains(workerComponentTriggerHandler.Target.CurrentTask.Task);
                 }
 
                 return false;

@@ -124,7 +124,7 @@ namespace Belmera.Game.LevelObject.Components.Producer.ObjectProducer
         protected override void Produce()
         {
             int i = 0;
-            if (_outPosition != null && SceneSingleton<NavGraph.NavGraph>.Instance.GetPath(_outPosition.AffectedEdges, _basePosition.AffectedEdges) >= float.MaxValue)
+            if (_outPosition != null && _basePosition != null && SceneSingleton<NavGraph.NavGraph>.Instance.GetPath(_outPosition.AffectedEdges, _basePosition.AffectedEdges) >= float.MaxValue)
             {
                 ProducerState = ObjectProducerEventType.Produced;
                 SceneSingleton<EventManager>.Instance.DispatchEvent(new ObjectProducerEvent(ObjectProducerEventType.Produced, this));
