@@ -231,10 +231,10 @@ namespace Belmera.Common.Localization
 
                     yield return localFile;
 
-                if (!string.IsNullOrEmpty(localFile.error))
-                {
-                    continue;
-                }
+                    if (!string.IsNullOrEmpty(localFile.error))
+                    {
+                        continue;
+                    }
 
                     var texture = localFile.texture;
                     var sprite = Sprite.Create(
