@@ -36,7 +36,7 @@ namespace Belmera.Game.TaskManagement
             IsComplete = false;
             SceneSingleton<EventManager>.Instance.AddEventListener<ResourceValueEvent>(OnResourceValueEvent);
             SceneSingleton<EventManager>.Instance.AddEventListener<LevelObjectEvent>(OnLevelObjectEvent);
-            SceneSingleton<EventManager>.Instance.AddEventListener<Game.NavGraph.NavGraphEvent>(OnWorkWaypointEvent);
+            SceneSingleton<EventManager>.Instance.AddEventListener<Game.NavGraph.NavGraphEvent>(OnNavGraphEvent);
             CheckTrigger();
         }
 
@@ -44,7 +44,7 @@ namespace Belmera.Game.TaskManagement
         {
             SceneSingleton<EventManager>.Instance?.RemoveEventListener<ResourceValueEvent>(OnResourceValueEvent);
             SceneSingleton<EventManager>.Instance?.RemoveEventListener<LevelObjectEvent>(OnLevelObjectEvent);
-            SceneSingleton<EventManager>.Instance?.RemoveEventListener<Game.NavGraph.NavGraphEvent>(OnWorkWaypointEvent);
+            SceneSingleton<EventManager>.Instance?.RemoveEventListener<Game.NavGraph.NavGraphEvent>(OnNavGraphEvent);
         }
 
         private void OnResourceValueEvent(ResourceValueEvent resourceValueEvent)
@@ -59,7 +59,7 @@ namespace Belmera.Game.TaskManagement
             CheckTrigger();
         }
 
-        private void OnWorkWaypointEvent(NavGraph.NavGraphEvent workWaypointComponentEvent)
+        private void OnNavGraphEvent(NavGraph.NavGraphEvent navGraphEvent)
         {
             CheckTrigger();
         }

@@ -190,11 +190,11 @@ namespace Belmera.Game.TaskManagement
             }
         }
 
-        public bool HasFreeWorkers(WorkerResource WorkerResource)
+        public bool HasFreeWorkers(WorkerResource workerResource)
         {
             foreach (var taskWorker in _taskWorkers)
             {
-                if (taskWorker.WorkerResource == WorkerResource && taskWorker.IsFree())
+                if (taskWorker.WorkerResource == workerResource && taskWorker.IsFree())
                 {
                     return true;
                 }
