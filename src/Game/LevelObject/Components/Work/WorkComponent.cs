@@ -56,7 +56,7 @@ namespace Belmera.Game.LevelObject.Components.Work
             IReadOnlyDictionary<int, float[]> fromEdges, bool allowBlocked = false)
         {
             float closestDist = float.MaxValue;
-            NavGraphPoint workPoint = null;
+            NavGraphPoint closestWorkpoint = null;
             var workpoints = _workPoints;
             if (workpoints == null || workpoints.Length == 0)
             {
@@ -85,10 +85,10 @@ namespace Belmera.Game.LevelObject.Components.Work
                 }
 
                 closestDist = dist;
-                workPoint = workpoint;
+                closestWorkpoint = workpoint;
             }
 
-            return new Tuple<IReadOnlyDictionary<int, float[]>, float>(workPoint?.AffectedEdges, closestDist);
+            return new Tuple<IReadOnlyDictionary<int, float[]>, float>(closestWorkpoint?.AffectedEdges, closestDist);
         }
 
         public void OccupeWorkpoint(Tuple<IReadOnlyDictionary<int, float[]>, float> workpointInfo,
