@@ -160,21 +160,21 @@ namespace Belmera.Game.NavGraph
                         float secondPointX = (-b1 - DSqrt) / (2 * a1);
                         float secondPointY = a * secondPointX + b;
 
-                        int affectedPointsCount = 1;
+                        int intersectionIndex = 1;
 
                         if (firstPointX >= minX && firstPointX <= maxX && firstPointY >= minY && firstPointY <= maxY)
                         {
                             intersects = true;
-                            AddEdgeIntersectionsToPoint(point, i, affectedPointsCount, Vector2Utils.InverseLerp(edgeVertex1, edgeVertex2, new Vector2(firstPointX, firstPointY)));
-                            --affectedPointsCount;
+                            AddEdgeIntersectionsToPoint(point, i, intersectionIndex, Vector2Utils.InverseLerp(edgeVertex1, edgeVertex2, new Vector2(firstPointX, firstPointY)));
+                            --intersectionIndex;
                         }
 
                         if (secondPointX >= minX && secondPointX <= maxX && secondPointY >= minY && secondPointY <= maxY)
                         {
                             intersects = true;
-                            AddEdgeIntersectionsToPoint(point, i, affectedPointsCount, Vector2Utils.InverseLerp(edgeVertex1, edgeVertex2, new Vector2(secondPointX, secondPointY)));
+                            AddEdgeIntersectionsToPoint(point, i, intersectionIndex, Vector2Utils.InverseLerp(edgeVertex1, edgeVertex2, new Vector2(secondPointX, secondPointY)));
 
-                            if(affectedPointsCount == 0)
+                            if(intersectionIndex == 0)
                             {
                                 Array.Sort(point.AffectedEdges[i]);
                             }
@@ -339,7 +339,7 @@ namespace Belmera.Game.NavGraph
             public float GetClosestIntersectionFromEdge(IEnumerable<float> sortedPositions, Edge other, bool ignoreObstacles)
             {
                 bool firstVertexIsCommon = GetCommonVertex(other) == _vertex1;
-                int lastCheckedObstacle = firstVertexIsCommon ? 0 : _obstacles.Count - 1;
+                int nearestObstacleIndex = firstVertexIsCommon ? 0 : _obstacles.Count - 1;
 
                 float intersection = firstVertexIsCommon ? sortedPositions.First(p => p >= 0) : sortedPositions.Last();
 
@@ -348,8 +348,8 @@ namespace Belmera.Game.NavGraph
                     return intersection;
                 }
 
-                if(firstVertexIsCommon && intersection <= _obstacles[lastCheckedObstacle] + 0.2f ||
-                    !firstVertexIsCommon && intersection >= _obstacles[lastCheckedObstacle] - 0.2f)
+                if(firstVertexIsCommon && intersection <= _obstacles[nearestObstacleIndex] + 0.2f ||
+                    !firstVertexIsCommon && intersection >= _obstacles[nearestObstacleIndex] - 0.2f)
                 {
                     return intersection;
                 }
