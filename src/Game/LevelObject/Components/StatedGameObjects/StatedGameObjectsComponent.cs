@@ -6,7 +6,7 @@ namespace Belmera.Game.LevelObject.Components.StatedGameObjects
     {
         protected override void ActivateCurrentState()
         {
-            AddCurrentStatePoints();            
+            EnableCurrentStateGameObjects();            
         }
 
         protected override void OnActivationComplete()
@@ -16,10 +16,10 @@ namespace Belmera.Game.LevelObject.Components.StatedGameObjects
 
         protected override void DeactivateCurrentState()
         {
-            RemoveCurrentStatePoints();
+            DisableCurrentStateGameObjects();
         }
         
-        private void AddCurrentStatePoints()
+        private void EnableCurrentStateGameObjects()
         {
             foreach (var gameObject in CurrentState.GameObjects)
             {
@@ -27,7 +27,7 @@ namespace Belmera.Game.LevelObject.Components.StatedGameObjects
             }
         }   
         
-        private void RemoveCurrentStatePoints()
+        private void DisableCurrentStateGameObjects()
         {
             foreach (var gameObject in CurrentState.GameObjects)
             {
