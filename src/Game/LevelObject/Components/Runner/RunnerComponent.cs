@@ -232,16 +232,16 @@ namespace Belmera.Game.LevelObject.Components.Runner
             }
 
             Vector2? directionToNextPoint = _agent.NextPoint - (Vector2)transform.position;
-            Vector2? directionToActualPosition = directionToNextPoint - _agent.Center;
+            Vector2? directionFromActualPosition = directionToNextPoint - _agent.Center;
 
             if (!string.IsNullOrEmpty(_animatorVelocityXParameter))
             {
-                _animator.SetFloat(AnimatorStringsHashesCache.GetStringHash(_animatorVelocityXParameter), directionToActualPosition.Value.x);
+                _animator.SetFloat(AnimatorStringsHashesCache.GetStringHash(_animatorVelocityXParameter), directionFromActualPosition.Value.x);
             }
 
             if (!string.IsNullOrEmpty(_animatorVelocityYParameter))
             {
-                _animator.SetFloat(AnimatorStringsHashesCache.GetStringHash(_animatorVelocityYParameter), directionToActualPosition.Value.y);
+                _animator.SetFloat(AnimatorStringsHashesCache.GetStringHash(_animatorVelocityYParameter), directionFromActualPosition.Value.y);
             }
         }
     }
