@@ -16,9 +16,9 @@ namespace Belmera.Game.LevelObject
         {
         }
 
-        public StatesListSelector(string targetGameObject = null, string tagsPropertyName = null)
+        public StatesListSelector(string gameObjectPropertyName = null, string tagsPropertyName = null)
         {
-            GameObjectPropertyName = targetGameObject;
+            GameObjectPropertyName = gameObjectPropertyName;
             TagsPropertyName = tagsPropertyName;
         }
     }
