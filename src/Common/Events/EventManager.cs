@@ -10,7 +10,7 @@ namespace Belmera.Common.Events
         private Dictionary<Delegate, Action<BaseEvent>> _actions;
         private Dictionary<Type, Action<BaseEvent>> _delegates;
         private Coroutine _eventsCoroutine;
-        private Queue<BaseEvent> _eventsStack;
+        private Queue<BaseEvent> _eventsQueue;
 
         //
         // Class impl
@@ -20,7 +20,7 @@ namespace Belmera.Common.Events
         {
             _actions = new Dictionary<Delegate, Action<BaseEvent>>();
             _delegates = new Dictionary<Type, Action<BaseEvent>>();
-            _eventsStack = new Queue<BaseEvent>();
+            _eventsQueue = new Queue<BaseEvent>();
         }
 
         /// <summary>
@@ -72,18 +72,18 @@ namespace Belmera.Common.Events
         {
             if (_delegates.ContainsKey(baseEvent.GetType()) && _delegates[baseEvent.GetType()] != null)
             {
-                _eventsStack.Enqueue(baseEvent);
+                _eventsQueue.Enqueue(baseEvent);
             }
             
-            if (_eventsStack.Count != 1 || _eventsStack.Peek() != baseEvent)
+            if (_eventsQueue.Count != 1 || _eventsQueue.Peek() != baseEvent)
             {
                 return;
             }
             
             
-            while (_eventsStack.Count > 0)
+            while (_eventsQueue.Count > 0)
             {
-                var eventData = _eventsStack.Peek();
+                var eventData = _eventsQueue.Peek();
                 try
                 {
                     _delegates[eventData.GetType()]?.Invoke(eventData);
@@ -92,7 +92,7 @@ namespace Belmera.Common.Events
                 {
                     Debug.LogException(exception);
                 }
-                _eventsStack.Dequeue();
+                _eventsQueue.Dequeue();
             }
         }
     }

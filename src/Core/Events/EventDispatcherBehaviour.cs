@@ -22,7 +22,7 @@ namespace Belmera.Core.Events
 
         protected void Dispatch(TType type)
         {
-            Action((TType) type, (TDispatcher) this);
+            Action(type, (TDispatcher) this);
         }
     }
 }
