@@ -75,24 +75,24 @@ namespace Belmera.Common.Localization
 
             string localeFilePath = Path.Combine(localeDir, "locale.csv");
 
-            var locale = new WWW(localeFilePath);
+            var localeFile = new WWW(localeFilePath);
 
-            yield return locale;
+            yield return localeFile;
 
-            if (!string.IsNullOrEmpty(locale.error))
+            if (!string.IsNullOrEmpty(localeFile.error))
             {
                 // Load default language
                 localeDir = Path.Combine(localizationPath, SystemLanguage.English.ToString());
                 localeFilePath = Path.Combine(localeDir, "locale.csv");
-                locale = new WWW(localeFilePath);
-                yield return locale;
+                localeFile = new WWW(localeFilePath);
+                yield return localeFile;
 
-                if (!string.IsNullOrEmpty(locale.error))
+                if (!string.IsNullOrEmpty(localeFile.error))
                 {
                     localeDir = Path.Combine(localizationPath, "Default");
                     localeFilePath = Path.Combine(localeDir, "locale.csv");
-                    locale = new WWW(localeFilePath);
-                    yield return locale;
+                    localeFile = new WWW(localeFilePath);
+                    yield return localeFile;
 
                     SysLang = SystemLanguage.Unknown;
                 }
@@ -104,27 +104,27 @@ namespace Belmera.Common.Localization
 
             CurrentLanguege = SysLang;
 
-            var lines = Regex.Split(locale.text, "\r\n|\r|\n");
+            var lines = Regex.Split(localeFile.text, "\r\n|\r|\n");
 
             string duplicatedkeysMessage = "";
             var localeConnectionsDictionary = new Dictionary<string, string>();
-            foreach (var s in lines)
+            foreach (var line in lines)
             {
-                var sl = s.Split(';');
-                if (sl.Length > 1)
+                var columns = line.Split(';');
+                if (columns.Length > 1)
                 {
-                    if (sl[0] == "")
+                    if (columns[0] == "")
                         continue;
 
 
-                    if (localeConnectionsDictionary.ContainsKey(sl[0]))
+                    if (localeConnectionsDictionary.ContainsKey(columns[0]))
                     {
-                        duplicatedkeysMessage += sl[0];
+                        duplicatedkeysMessage += columns[0];
                         duplicatedkeysMessage += "; ";
                     }
                     else
                     {
-                        localeConnectionsDictionary.Add(sl[0], sl[1]);
+                        localeConnectionsDictionary.Add(columns[0], columns[1]);
                     }
                 }
             }
@@ -160,7 +160,7 @@ namespace Belmera.Common.Localization
             {
                 return new List<string>();
             }
-            return new List<string>(loadedLocale.Strings.Keys).Where(key => key.Contains(partOfKey)).Take(15).ToList();
+            return loadedLocale.Strings.Keys.Where(key => key.Contains(partOfKey)).Take(15).ToList();
         }
 
         public static List<string> GetImagesList(string partOfName)
@@ -174,7 +174,7 @@ namespace Belmera.Common.Localization
             {
                 return new List<string>();
             }
-            return new List<string>(loadedLocale.Images.Keys).Where(imageName => imageName.Contains(partOfName)).Take(15).ToList();
+            return loadedLocale.Images.Keys.Where(imageName => imageName.Contains(partOfName)).Take(15).ToList();
         }
 
         public static string GetStringInEditor(string key)
