@@ -15,9 +15,9 @@ namespace Belmera.Game.Level
 			{
 				return;
 			}
-			double num = (double)(Camera.main.orthographicSize * 2f);
-			double num2 = num * (double)Camera.main.aspect;
-			float x = (float)(num * 16.0 / 9.0 - num2) * _cameraOffset / 2f;
+			double viewHeight = Camera.main.orthographicSize * 2f;
+			double viewWidth = viewHeight * Camera.main.aspect;
+			float x = (float)(viewHeight * 16.0 / 9.0 - viewWidth) * _cameraOffset / 2f;
 			Camera.main.transform.position = new Vector3(x, Camera.main.transform.position.y, Camera.main.transform.position.z);
 		}
 
