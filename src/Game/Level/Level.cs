@@ -115,25 +115,24 @@ namespace Belmera.Game.Level
 			_onLevelResources = new List<LimitedResourceValue>();
 			foreach (LimitedResourceValue onLevelResource in _levelConfig.OnLevelResources)
 			{
-				LimitedResourceValue item = new LimitedResourceValue
+				_onLevelResources.Add(new LimitedResourceValue
 				{
 					ResourceLimit = onLevelResource.ResourceLimit,
 					Count = onLevelResource.Count,
 					Resource = onLevelResource.Resource
-				};
-				_onLevelResources.Add(item);
+				});
 			}
 			if (!_levelConfig.ResourcesAreLimited)
 			{
-				foreach (LimitedResourceValue onLevelResource2 in _onLevelResources)
+				foreach (LimitedResourceValue onLevelResource in _onLevelResources)
 				{
-					onLevelResource2.ResourceLimit = int.MaxValue;
+					onLevelResource.ResourceLimit = int.MaxValue;
 				}
 			}
 			_levelConfig.Start();
 			if (Debug.isDebugBuild)
 			{
-				object obj = SceneSingleton<TimingDebugger>.Instance;
+				_ = SceneSingleton<TimingDebugger>.Instance;
 			}
 		}
 
@@ -169,8 +168,7 @@ namespace Belmera.Game.Level
 			}
 			if (_levelConfig.WinConditions.Contains(levelConditionEvent.Target))
 			{
-				bool flag = _levelConfig.WinConditions.Any((LevelCondition levelGoal) => !levelGoal.IsComplete);
-				if (!flag)
+				if (!_levelConfig.WinConditions.Any((LevelCondition levelGoal) => !levelGoal.IsComplete))
 				{
 					_complete = true;
 					SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelEvent(LevelEventType.LevelComplete));
@@ -207,7 +205,7 @@ namespace Belmera.Game.Level
 			LimitedResourceValue levelResource = GetLevelResource(resource);
 			levelResource.ResourceLimit = (int)Math.Clamp((long)levelResource.ResourceLimit + limitModifier, 0, int.MaxValue);
 			SceneSingleton<EventManager>.Instance?.DispatchEvent(new ResourceValueEvent(ResourceValueEventType.ResourceLimitChanged, levelResource));
-			if (levelResource.Count > (float)levelResource.ResourceLimit)
+			if (levelResource.Count > levelResource.ResourceLimit)
 			{
 				levelResource.Count = levelResource.ResourceLimit;
 				SceneSingleton<EventManager>.Instance?.DispatchEvent(new ResourceValueEvent(ResourceValueEventType.ResourceValueChanged, levelResource));
@@ -241,8 +239,8 @@ namespace Belmera.Game.Level
 			}
 			if (resource.Persistent)
 			{
-				float num = Mathf.Clamp(SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().GetPersistentResourceCount(resource.name) + count, 0f, float.MaxValue);
-				SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().SavePersistentResourceCount(resource.name, num);
+				float persistentCount = Mathf.Clamp(SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().GetPersistentResourceCount(resource.name) + count, 0f, float.MaxValue);
+				SceneSingleton<ProfileManager>.Instance.GetActiveProfile<PlayerProfile>().SavePersistentResourceCount(resource.name, persistentCount);
 				return;
 			}
 			LimitedResourceValue levelResource = GetLevelResource(resource);
@@ -283,50 +281,49 @@ namespace Belmera.Game.Level
 			}
 			if (_started)
 			{
-				float num = 1f;
+				float speedModifier = 1f;
 				foreach (LevelTimeSpeedBonus bonus in GetBonuses<LevelTimeSpeedBonus>())
 				{
-					num *= bonus.SpeedModifier;
+					speedModifier *= bonus.SpeedModifier;
 				}
-				CurrentLevelTime += Time.deltaTime * num;
+				CurrentLevelTime += Time.deltaTime * speedModifier;
 			}
 			if (_ignoreMouse)
 			{
 				return;
 			}
-			RaycastHit2D[] array = Physics2D.RaycastAll(new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y), Vector2.zero, 0f);
-			int num2 = -1;
-			IOnLevelMouseHandler onLevelMouseHandler = null;
-			RaycastHit2D[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			RaycastHit2D[] hits = Physics2D.RaycastAll(new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y), Vector2.zero, 0f);
+			int topPriority = -1;
+			IOnLevelMouseHandler topMouseHandler = null;
+			for (int i = 0; i < hits.Length; i++)
 			{
-				RaycastHit2D raycastHit2D = array2[i];
+				RaycastHit2D raycastHit2D = hits[i];
 				if (!_onLevelMouseHandlerByCollider.ContainsKey(raycastHit2D.collider))
 				{
 					_onLevelMouseHandlerByCollider.Add(raycastHit2D.collider, raycastHit2D.collider.GetComponent<IOnLevelMouseHandler>());
 				}
-				IOnLevelMouseHandler onLevelMouseHandler2 = _onLevelMouseHandlerByCollider[raycastHit2D.collider];
-				if (onLevelMouseHandler2 != null)
+				IOnLevelMouseHandler mouseHandler = _onLevelMouseHandlerByCollider[raycastHit2D.collider];
+				if (mouseHandler != null)
 				{
-					int mouseHandlerPriority = onLevelMouseHandler2.GetMouseHandlerPriority();
-					if (mouseHandlerPriority > num2)
+					int mouseHandlerPriority = mouseHandler.GetMouseHandlerPriority();
+					if (mouseHandlerPriority > topPriority)
 					{
-						num2 = mouseHandlerPriority;
-						onLevelMouseHandler = onLevelMouseHandler2;
+						topPriority = mouseHandlerPriority;
+						topMouseHandler = mouseHandler;
 					}
 				}
 			}
-			if (onLevelMouseHandler != _activeMouseHandler)
+			if (topMouseHandler != _activeMouseHandler)
 			{
 				if (_activeMouseHandler != null)
 				{
 					SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelMouseEvent(LevelMouseEventType.MouseOut, _activeMouseHandler));
 				}
-				if (onLevelMouseHandler != null)
+				if (topMouseHandler != null)
 				{
-					SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelMouseEvent(LevelMouseEventType.MouseOver, onLevelMouseHandler));
+					SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelMouseEvent(LevelMouseEventType.MouseOver, topMouseHandler));
 				}
-				_activeMouseHandler = onLevelMouseHandler;
+				_activeMouseHandler = topMouseHandler;
 			}
 			if (_activeMouseHandler == null)
 			{
@@ -334,34 +331,34 @@ namespace Belmera.Game.Level
 			}
 			if (Input.GetMouseButtonDown(0))
 			{
-				SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelMouseEvent(LevelMouseEventType.MouseDown, onLevelMouseHandler));
+				SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelMouseEvent(LevelMouseEventType.MouseDown, topMouseHandler));
 			}
 			if (Input.GetMouseButtonUp(0))
 			{
-				SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelMouseEvent(LevelMouseEventType.MouseUp, onLevelMouseHandler));
+				SceneSingleton<EventManager>.Instance.DispatchEvent(new LevelMouseEvent(LevelMouseEventType.MouseUp, topMouseHandler));
 			}
 		}
 
 		public HashSet<LevelObject.LevelObject> LevelObjects => _levelObjects;
 
-		public int GetLevelObjectsCountByTags(IEnumerable<string> tag)
+		public int GetLevelObjectsCountByTags(IEnumerable<string> tags)
 		{
-			int num = 0;
+			int count = 0;
 			foreach (LevelObject.LevelObject levelObject in _levelObjects)
 			{
-				if (levelObject.TagCollection.Contains(tag))
+				if (levelObject.TagCollection.Contains(tags))
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
-		public LevelObject.LevelObject GetLevelObjectByTags(IEnumerable<string> tag)
+		public LevelObject.LevelObject GetLevelObjectByTags(IEnumerable<string> tags)
 		{
 			foreach (LevelObject.LevelObject levelObject in _levelObjects)
 			{
-				if (levelObject.TagCollection.Contains(tag))
+				if (levelObject.TagCollection.Contains(tags))
 				{
 					return levelObject;
 				}
@@ -369,12 +366,12 @@ namespace Belmera.Game.Level
 			return null;
 		}
 
-		public void GetLevelObjectsByTags(IEnumerable<string> tag, ref List<LevelObject.LevelObject> collection)
+		public void GetLevelObjectsByTags(IEnumerable<string> tags, ref List<LevelObject.LevelObject> collection)
 		{
 			collection.Clear();
 			foreach (LevelObject.LevelObject levelObject in _levelObjects)
 			{
-				if (levelObject.TagCollection.Contains(tag))
+				if (levelObject.TagCollection.Contains(tags))
 				{
 					collection.Add(levelObject);
 				}
@@ -434,7 +431,7 @@ namespace Belmera.Game.Level
 			}
 			if (_debugMenuShow)
 			{
-				GUILayout.Window(1002, new Rect((float)Screen.width - 200f, 0f, 200f, 0f), DrawDebugMenu, "Cheats");
+				GUILayout.Window(1002, new Rect(Screen.width - 200f, 0f, 200f, 0f), DrawDebugMenu, "Cheats");
 			}
 		}
 
