@@ -11,12 +11,12 @@ namespace Belmera.Game.Level
 
         private void OnEnable()
         {
-            PolygonCollider2D posColl = GetComponent<PolygonCollider2D>();
-            if (posColl == null)
+            PolygonCollider2D polygonCollider = GetComponent<PolygonCollider2D>();
+            if (polygonCollider == null)
             {
-                posColl = gameObject.AddComponent<PolygonCollider2D>();
+                polygonCollider = gameObject.AddComponent<PolygonCollider2D>();
             }
-            posColl.isTrigger = true;
+            polygonCollider.isTrigger = true;
         }
     }
 }
