@@ -23,11 +23,11 @@ namespace Belmera.Game.Level
 
 		public override bool EventFitsConditions(LevelObjectEvent triggerEvent, TriggerHandler<LevelObjectEvent, LevelObjectEventType, LevelObject.LevelObject> triggerHandler)
 		{
-			if (SceneSingleton<global::Belmera.Game.Level.Level>.Instance == null)
+			if (SceneSingleton<Level>.Instance == null)
 			{
 				return false;
 			}
-			return (triggerEvent == null || triggerEvent.EventSubtype == LevelObjectEventType.Disabled || triggerEvent.EventSubtype == LevelObjectEventType.Enabled) && _levelObjectCount.IsValidValue(SceneSingleton<global::Belmera.Game.Level.Level>.Instance.GetLevelObjectsCountByTags(_tagCollection));
+			return (triggerEvent == null || triggerEvent.EventSubtype == LevelObjectEventType.Disabled || triggerEvent.EventSubtype == LevelObjectEventType.Enabled) && _levelObjectCount.IsValidValue(SceneSingleton<Level>.Instance.GetLevelObjectsCountByTags(_tagCollection));
 		}
 	}
 }

@@ -4,9 +4,9 @@ using UnityEngine;
 namespace Belmera.Game.Level
 {
 	[CreateAssetMenu(menuName = "Belmera/Trigger/Level trigger")]
-	public class LevelTrigger : Trigger<LevelEvent, LevelEventType, global::Belmera.Game.Level.Level>
+	public class LevelTrigger : Trigger<LevelEvent, LevelEventType, Level>
 	{
-		public override bool EventFitsConditions(LevelEvent triggerEvent, TriggerHandler<LevelEvent, LevelEventType, global::Belmera.Game.Level.Level> triggerHandler)
+		public override bool EventFitsConditions(LevelEvent triggerEvent, TriggerHandler<LevelEvent, LevelEventType, Level> triggerHandler)
 		{
 			return true;
 		}
