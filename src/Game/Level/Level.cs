@@ -480,7 +480,7 @@ namespace Belmera.Game.Level
 			}
 			foreach (LimitedResourceValue onLevelResource in _onLevelResources)
 			{
-				if (onLevelResource != null && !(onLevelResource.Resource == null) && _levelConfig.CheatResourcesNames.Contains(onLevelResource.Resource.name))
+				if (onLevelResource != null && onLevelResource.Resource != null && _levelConfig.CheatResourcesNames.Contains(onLevelResource.Resource.name))
 				{
 					ModifyResourceCount(onLevelResource.Resource, 1000f);
 				}

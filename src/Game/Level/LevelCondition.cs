@@ -43,7 +43,7 @@ namespace Belmera.Game.Level
 
 		public virtual void StartListen()
 		{
-			if (_triggerHandler == null && !(_trigger == null))
+			if (_triggerHandler == null && _trigger != null)
 			{
 				_triggerHandler = _trigger.GetHandler();
 				SceneSingleton<EventManager>.Instance.AddEventListener<TriggerHandlerEvent>(OnTriggerEvent);
